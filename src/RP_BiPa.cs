@@ -1,0 +1,77 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using System.Collections.Generic;
+using System.Diagnostics.Metrics;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Windows;
+using static _Metodos;
+
+namespace LORVARA
+{
+    /// <summary>
+    /// Manual mode means Revit opens no transaction for this command; PassagemTrecho starts and
+    /// commits its own.
+    /// </summary>
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class RP_BiPa : IExternalCommand
+    {
+        public Autodesk.Revit.UI.Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            _Metodos.CarregarDoc(commandData);
+            PassagemTrecho(Global.BiPa);
+            return Autodesk.Revit.UI.Result.Succeeded;
+        }
+        /// <summary>
+        /// Writes Trecho into built-in parameter -1010106 of each picked element, appending it when
+        /// the current value equals Global.TrechoDT and replacing it otherwise.
+        /// </summary>
+        internal static void PassagemTrecho(string Trecho)
+        {
+            if (RevitUI_UIDocument != null && RevitUI_UIDocument.Selection != null)
+            {
+                // PickObjects throws when the user cancels the pick, so nothing after it runs and
+                // no transaction is opened.
+                IList<Reference> references = RevitUI_UIDocument.Selection.PickObjects(ObjectType.Element, "Select elements");
+                List<ElementId> selectedIds = references.Cast<Reference>().Select(r => r.ElementId).ToList();
+
+                using (Transaction t = new Transaction(RevitDB_Document))
+                {
+                    StringBuilder stringBuilder = new StringBuilder();
+                    // The transaction must be started before any Set call, since Revit rejects
+                    // parameter changes outside an open transaction.
+                    t.Start("transaction");
+                    if (references != null && references.Count > 0)
+                    {
+                        foreach (ElementId id in selectedIds)
+                        {
+                            Element elem = RevitDB_Document.GetElement(id);
+                            stringBuilder.Append("\n" + elem.Name);
+
+                            // The parameter is looked up by raw built-in id, so an element without
+                            // it yields null here.
+                            Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
+                            Parameter val;
+                            if (param.AsString() == Global.TrechoDT)
+                            {
+                                val = param;
+                                _ = val.Set(param.AsString() + Trecho);
+                            }
+                            else
+                            {
+                                _ = param.Set(Trecho);
+                            }
+                        }
+                        // Commit only happens inside the count check; with no references the
+                        // transaction is disposed uncommitted and rolled back.
+                        t.Commit();
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace LORVARA
+{
+    public class Styles : UserControl
+    {
+        public Styles() { }
+    }
+}

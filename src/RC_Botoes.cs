@@ -32,4 +32,10 @@ namespace LORVARA
         /// </summary>
         protected override string PaginaAtual => "Filtrar";
     }
+
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class RP_InserirMemorial : BasePainel
+    {
+        protected override string PaginaAtual => "InserirMemorial";
+    }
 }

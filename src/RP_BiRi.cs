@@ -9,7 +9,7 @@ using System.Linq;
 using System.Security;
 using System.Text;
 using System.Windows;
-using static _Metodos;
+using static LORVARA._Metodos;
 
 namespace LORVARA
 {

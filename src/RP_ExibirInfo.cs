@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using System;
 using System.Windows;
+using static LORVARA._Metodos;
 
 namespace LORVARA
 {

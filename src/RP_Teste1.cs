@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
 using Autodesk.Revit.Attributes;
+using static LORVARA._Metodos;
 
 namespace LORVARA
 {

@@ -393,7 +393,9 @@ namespace LORVARA
             return cmd;
         }
 
-        public static async Task CarregarDadosConsulta<T>(string query, T control, string displayMember, string valueMember, params (string, object)[] parameters) where T : ItemsControl
+        // Sem restrição "where T : ItemsControl": uma restrição de tipo do WPF impede carregar _Metodos
+        // sem o runtime do WPF, e comandos que não usam o WPF (RP_BiPa, RP_BiRi) dependem desta classe.
+        public static async Task CarregarDadosConsulta<T>(string query, T control, string displayMember, string valueMember, params (string, object)[] parameters)
         {
             using (var cmd = await CriarComando(query, parameters))
             using (var da = new MySqlDataAdapter(cmd))
@@ -402,7 +404,7 @@ namespace LORVARA
             }
         }
 
-        public static void PreencherControle<T>(T control, string displayMember, string valueMember, MySqlDataAdapter dataAdapter) where T : ItemsControl
+        public static void PreencherControle<T>(T control, string displayMember, string valueMember, MySqlDataAdapter dataAdapter)
         {
             if (control is ComboBox comboBox)
             {

@@ -1,0 +1,88 @@
+using System.Reflection;
+using System.Xml.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+
+namespace LORVARA.Tests
+{
+    public class ComandosTests
+    {
+        private const BuiltInParameter Comentarios = (BuiltInParameter)(-1010106);
+
+        /// <summary>
+        /// Um documento com um elemento por valor de Comentários, todos selecionados pelo usuário.
+        /// </summary>
+        private static (ExternalCommandData dados, List<Element> elementos) Modelo(params string[] comentarios)
+        {
+            Document doc = new Document();
+            List<Element> elementos = new List<Element>();
+            foreach (string comentario in comentarios)
+            {
+                Element elemento = new Element("Tubo", BuiltInCategory.OST_PipeCurves);
+                elemento.AddParameter(new Parameter("Comentários", StorageType.String, Comentarios)).Set(comentario);
+                elementos.Add(doc.Add(elemento));
+            }
+            UIDocument uiDoc = new UIDocument(doc);
+            uiDoc.Selection.SetElementIds(elementos.Select(e => e.Id).ToList());
+            return (new ExternalCommandData(new UIApplication(uiDoc)), elementos);
+        }
+
+        private static Result Executar(IExternalCommand comando, ExternalCommandData dados)
+        {
+            string mensagem = "";
+            return comando.Execute(dados, ref mensagem, new ElementSet());
+        }
+
+        [Fact]
+        public void BiPa_AcrescentaAoTrechoDT_ESubstituiOutroValor()
+        {
+            var (dados, elementos) = Modelo("DT", "X");
+
+            Assert.Equal(Result.Succeeded, Executar(new RP_BiPa(), dados));
+
+            Assert.Equal(new[] { "DTBI-PA", "BI-PA" }, elementos.Select(e => e.get_Parameter(Comentarios).AsString()));
+        }
+
+        [Fact]
+        public void BiRi_AcrescentaAoTrechoDT_ESubstituiOutroValor()
+        {
+            var (dados, elementos) = Modelo("DT", "BI-PA");
+
+            Assert.Equal(Result.Succeeded, Executar(new RP_BiRi(), dados));
+
+            Assert.Equal(new[] { "DTBI-RI", "BI-RI" }, elementos.Select(e => e.get_Parameter(Comentarios).AsString()));
+        }
+
+        [Fact]
+        public void BiPa_SelecaoCancelada_NaoAlteraNada()
+        {
+            var (dados, elementos) = Modelo("DT");
+            dados.Application.ActiveUIDocument.Selection.SetElementIds(new List<ElementId>());
+
+            Assert.Throws<Autodesk.Revit.Exceptions.OperationCanceledException>(() => Executar(new RP_BiPa(), dados));
+
+            Assert.Equal("DT", elementos[0].get_Parameter(Comentarios).AsString());
+        }
+
+        [Fact]
+        public void Manifesto_ListaCadaComandoDoAssembly()
+        {
+            XDocument manifesto = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "LORVARA.addin"));
+            List<string> listados = manifesto.Descendants("AddIn")
+                .Where(a => (string)a.Attribute("Type") == "Command")
+                .Select(a => (string)a.Element("FullClassName")).OrderBy(n => n).ToList();
+
+            Type[] tipos;
+            try { tipos = typeof(RP_BiPa).Assembly.GetTypes(); }
+            // Tipos que herdam do WPF não carregam aqui, e nenhum deles é um comando.
+            catch (ReflectionTypeLoadException e) { tipos = e.Types.Where(t => t != null).ToArray()!; }
+            List<string> comandos = tipos
+                .Where(t => t.IsPublic && !t.IsAbstract && typeof(IExternalCommand).IsAssignableFrom(t))
+                .Select(t => t.FullName!).OrderBy(n => n).ToList();
+
+            Assert.Equal(comandos, listados);
+            Assert.All(manifesto.Descendants("Assembly"), a => Assert.Equal("LORVARA.dll", a.Value));
+        }
+    }
+}

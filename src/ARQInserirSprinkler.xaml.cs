@@ -90,7 +90,7 @@ namespace LORVARA
 
                 // Fechar janela
                 Window usuarioPainel = Window.GetWindow(this);
-                UsuarioPainel usuarioPainelWindow = usuarioPainel as UsuarioPainel;
+                MainWindow usuarioPainelWindow = usuarioPainel as MainWindow;
                 usuarioPainelWindow?.Close();
 
                 // Dados coletados

@@ -1,3 +1,4 @@
+using System.Data;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -33,7 +34,7 @@ namespace LORVARA
             try
             {
                 FormulasRG.Clear();
-                FormulasRG = await ConsultarBancoDados<string>(query, estadoUsuario);
+                FormulasRG = await ConsultarBancoDados<string>(query, "@estadoUsuario", estadoUsuario);
             }
             catch (MySqlException err)
             {
@@ -49,7 +50,7 @@ namespace LORVARA
             try
             {
                 FormulasRGI.Clear();
-                FormulasRGI = await ConsultarBancoDados<string>(query, idRG.ToString());
+                FormulasRGI = await ConsultarBancoDados<string>(query, "@id_grupo", idRG.ToString());
             }
             catch (MySqlException err)
             {
@@ -277,7 +278,7 @@ namespace LORVARA
 
             try
             {
-                List<RegrasGrupo> infoRG = await ConsultarBancoDados<RegrasGrupo>(queryRG, FormulaRG, estadoUsuario);
+                List<RegrasGrupo> infoRG = await ConsultarBancoDados<RegrasGrupo>(queryRG, "@formula", FormulaRG, "@estadoUsuario", estadoUsuario);
 
                 if (infoRG != null && infoRG.Count > 0) // Certifique-se de que a lista não é nula e tem elementos
                 {
@@ -357,7 +358,7 @@ namespace LORVARA
              string queryRGI = "SELECT medidas_resultado FROM regras_grupo_item WHERE id_grupo = @idGrupo AND formula = @formulaFinalItem";
             try
             {
-                MedidasRGI = (await ConsultarBancoDados<string>(queryRGI, IdRG, FormulaRGI)).FirstOrDefault() ?? string.Empty;
+                MedidasRGI = (await ConsultarBancoDados<string>(queryRGI, "@idGrupo", IdRG, "@formulaFinalItem", FormulaRGI)).FirstOrDefault() ?? string.Empty;
             }
             catch (MySqlException err)
             {
@@ -399,7 +400,7 @@ namespace LORVARA
 
                         try
                         {
-                            medida = (await ConsultarBancoDados<string>(query, elementos1[i])).FirstOrDefault();
+                            medida = (await ConsultarBancoDados<string>(query, "@Id", elementos1[i])).FirstOrDefault();
                         }
                         catch (MySqlException err)
                         {
@@ -483,9 +484,31 @@ namespace LORVARA
 
         private void B_Voltar_Click(object sender, RoutedEventArgs e) => NavigationService.Navigate(_Metodos.AbrirPagina(new UsuarioProjetos()));
 
-        private void ExportarBD_Click(object sender, RoutedEventArgs e)
+        private async void ExportarBD_Click(object sender, RoutedEventArgs e)
         {
-            
+            Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
+            saveFileDialog.FileName = mySqlConnection.Database;
+            saveFileDialog.Filter = "XML (*.xml)|*.xml";
+
+            if (saveFileDialog.ShowDialog() == true)
+            {
+                try
+                {
+                    // Todas as tabelas do banco conectado, com o esquema, num só arquivo
+                    DataSet dataSet = new DataSet(mySqlConnection.Database);
+                    foreach (string tabela in await LORVARA.BancoDados.ObterTabelasDoBancoDeDados())
+                    {
+                        new MySqlDataAdapter($"SELECT * FROM `{tabela.Replace("`", "``")}`", mySqlConnection).Fill(dataSet, tabela);
+                    }
+                    dataSet.WriteXml(saveFileDialog.FileName, XmlWriteMode.WriteSchema);
+
+                    MessageBox.Show(saveFileDialog.FileName, "Banco de dados exportado em:");
+                }
+                catch (Exception err)
+                {
+                    MessageBox.Show($"Erro ao exportar o banco!\n{err.Message}");
+                }
+            }
         }
     }
 }

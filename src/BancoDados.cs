@@ -102,7 +102,7 @@ namespace LORVARA {
             await _Metodos.MostrarMensagem(L_MensagemAviso, "Salvo!");
         }
 
-        private async Task<List<string>> ObterTabelasDoBancoDeDados()  {
+        internal static async Task<List<string>> ObterTabelasDoBancoDeDados()  {
             List<string> tabelas = new List<string>();
 
             // Obtém todas as tabelas do banco de dados

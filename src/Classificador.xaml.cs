@@ -147,6 +147,8 @@ namespace LORVARA
                 await _Metodos.CarregarDadosConsulta<ComboBox>(queryObjetivo, CB_Objetivo, "objetivo", "objetivo_id");
                 // CARREGA O COMBOBOX 'CB_classificacao'
                 await _Metodos.CarregarDadosConsulta<ComboBox>(queryCargaIncendio, CB_classificacao, "descricao_exemplo", "carga_incendio_id", ("@descricao", _Metodos.UsuarioEstado + "%" + CB_classificacao.Text + "%"));
+                // GUARDA A TABELA CARREGADA PARA A PESQUISA SELETIVA (UpdateComboBox)
+                dataTable = ((DataView)CB_classificacao.ItemsSource).Table;
             }
             catch (MySqlException err)
             {
@@ -160,7 +162,7 @@ namespace LORVARA
             string TextoDigitado = CB_classificacao.Text;
 
             // The typed text is inserted straight into the RowFilter expression, so a quote in it
-            // makes the filter invalid. This dataTable is never filled on this page.
+            // makes the filter invalid. dataTable is the table carregarComboBox loaded.
             dataTable.DefaultView.RowFilter = "descricao_exemplo like '%" + TextoDigitado + "%'";
 
             CB_classificacao.ItemsSource = dataTable.DefaultView;
@@ -653,9 +655,8 @@ namespace LORVARA
 
             try
             {
-                // Navigation depends on substrings of the measure descriptions. Sprinklers enable
-                // the back button but open no page, and any other entry, including headers, shows
-                // an error.
+                // Navigation depends on substrings of the measure descriptions. Any other entry,
+                // including headers, shows an error.
                 if (itemSelecionado.Contains("Brigada de Incêndio"))
                 {
                     _Metodos.B_VoltarAtivo();
@@ -669,6 +670,7 @@ namespace LORVARA
                 else if (itemSelecionado.Contains("Chuveiros Automáticos"))
                 {
                     _Metodos.B_VoltarAtivo();
+                    this.NavigationService.Navigate(_Metodos.AbrirPagina(new ARQInserirSprinkler()));
                 }
                 else if (itemSelecionado.Contains("Controle de Materiais de Acabamento"))
                 {

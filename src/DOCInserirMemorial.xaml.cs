@@ -40,7 +40,7 @@ namespace LORVARA
                 // this the page's own controls are no longer shown, which is why later errors go
                 // to MessageBox instead of LblMensagem.
                 Window janelaAtual = Window.GetWindow(this);
-                if (janelaAtual is UsuarioPainel usuarioPainel)
+                if (janelaAtual is MainWindow usuarioPainel)
                 {
                     usuarioPainel.Close();
                 }

@@ -453,6 +453,16 @@ namespace LORVARA
             if (_Metodos.Global.Form_RiPos != null) { TB_RiPos.Text = _Metodos.Global.Form_RiPos; }
             if (_Metodos.Global.Form_QtdHid != null) { TB_QtdHid.Text = _Metodos.Global.Form_QtdHid; }
             if (_Metodos.Global.Form_Tag != null) { TB_Tag.Text = _Metodos.Global.Form_Tag; }
+
+            if (_Metodos.Global.MemorialCalculoHidrante != null) { TB_NomeMemorial.Text = _Metodos.Global.MemorialCalculoHidrante; }
+            if (_Metodos.Global.NomeHidrante != null) { TB_NomeHidrante.Text = _Metodos.Global.NomeHidrante; }
+            if (_Metodos.Global.LP_Comprimento != null) { TB_LP_Comprimento.Text = _Metodos.Global.LP_Comprimento; }
+            if (_Metodos.Global.LP_PerdaDeCarga != null) { TB_LP_PerdaDeCarga.Text = _Metodos.Global.LP_PerdaDeCarga; }
+            if (_Metodos.Global.LP_Nivel != null) { TB_LP_Nivel.Text = _Metodos.Global.LP_Nivel; }
+            if (_Metodos.Global.LP_ElevacaoDoNivel != null) { TB_LP_ElevacaoDoNivel.Text = _Metodos.Global.LP_ElevacaoDoNivel; }
+            if (_Metodos.Global.LP_Elevacao != null) { TB_LP_Elevacao.Text = _Metodos.Global.LP_Elevacao; }
+            if (_Metodos.Global.LP_Diametro != null) { TB_LP_Diametro.Text = _Metodos.Global.LP_Diametro; }
+            if (_Metodos.Global.LP_RaioNominal != null) { TB_LP_RaioNominal.Text = _Metodos.Global.LP_RaioNominal; }
         }
         /// <summary>
         /// Returns a deferred query, so each enumeration runs the collector again. The match is on

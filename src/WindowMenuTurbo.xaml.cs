@@ -161,7 +161,7 @@ namespace LORVARA
             {
                 Close();
                 _Metodos.TituloPagina = menu.Header.ToString();
-                _Metodos.windowShowDialog(new UsuarioPainel());
+                _Metodos.windowShowDialog(new MainWindow());
             }
         }
         private void Fechar_Click(object sender, RoutedEventArgs e) => Close();

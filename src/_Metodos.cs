@@ -167,7 +167,7 @@ namespace LORVARA
                 mySqlConnection = new MySqlConnection("Data Source=localhost;Initial Catalog=cursosci;User Id=root;");
 
             else
-                mySqlConnection = new MySqlConnection(connectionString2);
+                mySqlConnection = new MySqlConnection(Environment.GetEnvironmentVariable("LORVARA_CONNECTION") ?? connectionString2);
 
             await AbrirConexao();
         }
@@ -343,7 +343,8 @@ namespace LORVARA
                                 {
                                     // Adicione o nome do campo como uma propriedade dinâmica ao resultado
                                     string propertyName = reader.GetName(i);
-                                    var property = typeof(T).GetProperty(propertyName);
+                                    // A coluna nome_grupo preenche a propriedade NomeGrupo: ignora maiúsculas e "_"
+                                    var property = typeof(T).GetProperties().FirstOrDefault(p => string.Equals(p.Name, propertyName.Replace("_", ""), StringComparison.OrdinalIgnoreCase));
                                     if (property != null)
                                     {
                                         object value = reader.GetValue(i);
@@ -487,6 +488,8 @@ namespace LORVARA
 
             try
             {
+                BaixarArquivo(url, caminhoLocalZip);
+                VerificarAtualizacao(ExtrairArquivoZip(caminhoLocalZip));
             }
             catch (Exception ex)
             {
@@ -649,6 +652,21 @@ namespace LORVARA
         }
         private static void DesinstalarMSI(string anoRevit)
         {
+            string caminhoMSI = Path.Combine(pastaDestino, nomePastaArq + ".msi");
+
+            ProcessStartInfo startInfo = new ProcessStartInfo
+            {
+                FileName = "msiexec.exe",
+                Arguments = $"/x \"{caminhoMSI}\"",
+                UseShellExecute = true,
+                Verb = "runas" // Executar como administrador
+            };
+
+            // Aguarde a desinstalação terminar antes de instalar a nova versão
+            using (Process process = Process.Start(startInfo))
+            {
+                process.WaitForExit();
+            }
         }
 
         private static void InstalarMSI(string pastaDestino, string anoRevit)

@@ -83,6 +83,8 @@ namespace LORVARA.Tests
 
             Assert.Equal(comandos, listados);
             Assert.All(manifesto.Descendants("Assembly"), a => Assert.Equal("LORVARA.dll", a.Value));
+            List<string> clientIds = manifesto.Descendants("ClientId").Select(c => c.Value).ToList();
+            Assert.Equal(listados.Count, clientIds.Distinct().Count());
         }
     }
 }

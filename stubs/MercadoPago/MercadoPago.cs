@@ -39,7 +39,6 @@ namespace MercadoPago.Resource.Payment
 {
     public class Payment
     {
-        public long? Id { get; set; }
         public string Status { get; set; }
     }
 }
@@ -89,7 +88,7 @@ namespace MercadoPago.Client.Payment
         public Task<Resource.Payment.Payment> GetAsync(long id)
         {
             MercadoPagoApiException.VerificarToken();
-            return Task.FromResult(new Resource.Payment.Payment { Id = id, Status = "pending" });
+            return Task.FromResult(new Resource.Payment.Payment { Status = "pending" });
         }
     }
 }

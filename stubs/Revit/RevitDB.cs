@@ -33,9 +33,9 @@ namespace Autodesk.Revit.DB
         OST_Sprinklers = -2008099,
     }
 
-    public enum StorageType { None, Integer, Double, String, ElementId }
+    public enum StorageType { None, Double, String }
 
-    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, Elevation, Section, ThreeDimensional }
+    public enum ViewFamily { FloorPlan, CeilingPlan }
 
     public class ElementId : IEquatable<ElementId>
     {
@@ -99,9 +99,8 @@ namespace Autodesk.Revit.DB
 
     public class Category
     {
-        public Category(BuiltInCategory categoria) { Id = new ElementId(categoria); Name = categoria.ToString(); }
+        public Category(BuiltInCategory categoria) { Id = new ElementId(categoria); }
         public ElementId Id { get; }
-        public string Name { get; }
     }
 
     public class Categories
@@ -518,7 +517,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public enum StructuralType { NonStructural }
 }
 
 namespace Autodesk.Revit.DB.Plumbing

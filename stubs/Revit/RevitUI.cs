@@ -17,7 +17,7 @@ namespace Autodesk.Revit.Exceptions
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Manual, ReadOnly }
+    public enum TransactionMode { Manual }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute
@@ -37,7 +37,7 @@ namespace Autodesk.Revit.ApplicationServices
 
 namespace Autodesk.Revit.UI.Selection
 {
-    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face, LinkedElement, Subelement }
+    public enum ObjectType { Element }
 
     public class Selection
     {
@@ -51,7 +51,6 @@ namespace Autodesk.Revit.UI.Selection
         /// </summary>
         public XYZ PontoIndicado { get; set; }
 
-        public ICollection<ElementId> GetElementIds() => selecionados.ToList();
         public void SetElementIds(ICollection<ElementId> elementIds) => selecionados = elementIds.ToList();
 
         public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt)

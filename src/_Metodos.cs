@@ -498,7 +498,7 @@ namespace LORVARA
         }
 
         static string nomeArqTxt = "leiame.txt";
-        static string assembly = "GarmezaGPS";
+        static string assembly = "LORVARA";
 
         private static string url; // URL do arquivo no GitHub - Raw
         private static string caminhoLocalZip; // Onde armazenar o arquivo no diretório de arquivos temporários no disco onde o windows foi instalado
@@ -530,7 +530,7 @@ namespace LORVARA
                 Directory.CreateDirectory(pastaDestino);
 
             // Extrai o arquivo ZIP
-            ZipFile.ExtractToDirectory(caminhoLocalZip, pastaDestino);
+            ZipFile.ExtractToDirectory(caminhoLocalZip, pastaDestino, overwriteFiles: true);
 
             return pastaDestino;
         }

@@ -253,7 +253,7 @@ namespace LORVARA
             // CONSTRUÇÃO DOS PARÂMETROS
             var parameters3 = new (string, object)[]
             {
-                ("@CargaIncCalc", cargaIncCalc.Text),
+                ("@CargaIncCalc", CargaIncCalc),
                 ("@estado", _Metodos.UsuarioEstado)
             };
 
@@ -501,15 +501,15 @@ namespace LORVARA
                     Validar(campo);
                 }
 
-                // Only Adicionar and Editar can save. Retorno ends up in the catch as an invalid
-                // operation.
+                // Retorno é o Job salvo, recarregado ao voltar de uma página de medidas.
+                string operacao = _Metodos.Crud == "Adicionar" ? "criado" : "atualizado";
                 if (_Metodos.Crud == "Adicionar") await InserirJob();
-                else if (_Metodos.Crud == "Editar") await AtualizarJob();
+                else if (_Metodos.Crud == "Editar" || _Metodos.Crud == "Retorno") await AtualizarJob();
                 else throw new Exception($"Operação inválida: {_Metodos.Crud}");
 
                 // Both messages are shown through the same label, so the second one follows the
                 // first.
-                await _Metodos.MostrarMensagem(L_MensagemAviso, $"Job {(_Metodos.Crud == "Adicionar" ? "criado" : "atualizado")} com sucesso!");
+                await _Metodos.MostrarMensagem(L_MensagemAviso, $"Job {operacao} com sucesso!");
 
                 await _Metodos.MostrarMensagem(L_MensagemAviso, "Job salvo!");
             }
@@ -557,6 +557,10 @@ namespace LORVARA
             cmd.Parameters.AddWithValue("@ocupacao", CB_classificacao.Text);
 
             cmd.ExecuteNonQuery();
+
+            // O Job criado passa a ser o aberto: um novo Salvar o atualiza.
+            _Metodos.ProjetoId = (int)cmd.LastInsertedId;
+            _Metodos.Crud = "Editar";
         }
 
         //MÉTODO PARA ATUALIZAR UM PROJETO (INTERNO), TABELA JOB

@@ -72,6 +72,8 @@ namespace LORVARA
                 // _Metodos is reused.
                 if (_Metodos.UsuarioLogado)
                 {
+                    if (_Metodos.UsuarioNivel == "7")
+                        Administrar.Visibility = Visibility.Visible;
                      if (string.IsNullOrEmpty(_Metodos.UsuarioEstado))
                     {
                         // Executa a query para obter o estado do usuário

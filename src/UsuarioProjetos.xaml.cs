@@ -41,12 +41,9 @@ namespace LORVARA
                 await _Metodos.AbrirConexao();
 
                 _Metodos.reader = await _Metodos.cmd.ExecuteReaderAsync();
-                if (_Metodos.reader.HasRows)
-                {
-                    _Metodos.dt = new DataTable();
-                    _Metodos.dt.Load(_Metodos.reader);
-                    dataGridJobs.ItemsSource = _Metodos.dt.DefaultView;
-                }
+                _Metodos.dt = new DataTable();
+                _Metodos.dt.Load(_Metodos.reader);
+                dataGridJobs.ItemsSource = _Metodos.dt.DefaultView;
             }
             catch (MySqlException err)
             {

@@ -63,9 +63,9 @@ namespace LORVARA
                     senha = firstResult["Senha"]?.ToString();
 
                     _Email outlook = new _Email(
-                        smtpServer: "smtp.gmail.com",
-                        smtpUser: "recuperacao@empresa.example",
-                        smtpPassword: "SMTP_PASSWORD_PLACEHOLDER");
+                        smtpServer: Environment.GetEnvironmentVariable("LORVARA_SMTP_SERVER") ?? "smtp.gmail.com",
+                        smtpUser: Environment.GetEnvironmentVariable("LORVARA_SMTP_USER") ?? "recuperacao@empresa.example",
+                        smtpPassword: Environment.GetEnvironmentVariable("LORVARA_SMTP_PASSWORD") ?? "SMTP_PASSWORD_PLACEHOLDER");
 
                     // Obtém o diretório do arquivo atual
                     string assemblyPath = Assembly.GetExecutingAssembly().Location;

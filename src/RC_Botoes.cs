@@ -12,6 +12,12 @@ namespace LORVARA
     }
 
     [Transaction(TransactionMode.Manual)]
+    public class RP_Painel : BasePainel
+    {
+        protected override string PaginaAtual => "PainelRVT";
+    }
+
+    [Transaction(TransactionMode.Manual)]
     public class RP_Temporizador : BasePainel
     {
         protected override string PaginaAtual => "Temporizador";

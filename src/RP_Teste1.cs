@@ -32,9 +32,7 @@ namespace LORVARA
                     names += secDataInst.Name + "\n";
                 }
 
-                // The first argument is the message text and the second is the caption, so the
-                // heading shows in the body and the names in the title bar.
-                MessageBox.Show("Nomes de Dispositivos de Segurança", names);
+                MessageBox.Show(names, "Nomes de Dispositivos de Segurança");
             }
             catch (Exception ex)
             {

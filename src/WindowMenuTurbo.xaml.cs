@@ -121,6 +121,7 @@ namespace LORVARA
             {
                 string symbolName = (string)menuItem.Tag;
                 BuiltInCategory builtInCategory = (BuiltInCategory)menuItem.DataContext;
+                Close();
                 PlaceFamilySymbol(symbolName, builtInCategory);
             }
         }

@@ -35,7 +35,16 @@ namespace LORVARA.Exemplo
             Type tipo = typeof(RP_BiPa).Assembly.GetType("LORVARA." + args[0], true);
             IExternalCommand comando = (IExternalCommand)Activator.CreateInstance(tipo);
             string mensagem = "";
-            Result resultado = comando.Execute(new ExternalCommandData(new UIApplication(uiDoc)), ref mensagem, new ElementSet());
+            Result resultado;
+            try
+            {
+                resultado = comando.Execute(new ExternalCommandData(new UIApplication(uiDoc)), ref mensagem, new ElementSet());
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                // O Revit toma esta exceção de um comando como cancelamento.
+                resultado = Result.Cancelled;
+            }
 
             Console.WriteLine($"{args[0]}: {resultado}");
             foreach (Element elemento in elementos)

@@ -164,6 +164,8 @@ namespace LORVARA
                 using (Transaction transaction = new Transaction(RevitDB_Document, "Inserir Sprinklers"))
                 {
                     transaction.Start();
+                    // A type with no instance in the model yet is inactive and cannot be placed.
+                    if (!symbol.IsActive) symbol.Activate();
                     foreach (var posicao in posicoesSprinklers)
                     {
                         RevitDB_Document.Create.NewFamilyInstance(posicao, symbol, StructuralType.NonStructural);
@@ -208,9 +210,6 @@ namespace LORVARA
             double largura = maxX - minX;
             double altura = maxY - minY;
 
-            // Determinar se o ambiente é largo ou alto com base na comparação da largura e altura
-            bool ambienteLargo = largura < altura;
-
             // Calcular a área do ambiente
             double areaAmbiente = largura * altura;
 
@@ -221,13 +220,10 @@ namespace LORVARA
             // the grid from holding more points than the count computed from the room area.
             sprinklersPorLinhaEColuna = Math.Min(sprinklersPorLinhaEColuna, (int)quantidadeSprinklers);
 
-            double espacamentoX = largura / Math.Sqrt(sprinklersPorLinhaEColuna);
-            double espacamentoY = altura / Math.Sqrt(sprinklersPorLinhaEColuna);
-
-            // This applies only when the box is taller than it is wide. It shifts X by half the
-            // difference, so 4 by 10 gives 3.
-            double deslocamentoX = ambienteLargo && largura < altura ? (altura - largura) / 2 : 0;
-            double deslocamentoY = ambienteLargo && altura < largura ? (largura - altura) / 2 : 0;
+            // Each axis holds ceil(sqrt(n)) cells, the count the loops below run, so the last
+            // row and column stay inside the box.
+            double espacamentoX = largura / Math.Ceiling(Math.Sqrt(sprinklersPorLinhaEColuna));
+            double espacamentoY = altura / Math.Ceiling(Math.Sqrt(sprinklersPorLinhaEColuna));
 
             // The bound is compared against a non-integer root, so each axis runs ceil(sqrt(n))
             // times. For n = 5, sqrt is about 2.236, so i and j take 0, 1 and 2, and the early
@@ -238,8 +234,8 @@ namespace LORVARA
                 {
                     // Adding half a spacing puts each sprinkler in the centre of its cell rather
                     // than on the box edge.
-                    double posicionX = minX + deslocamentoX + (i * espacamentoX) + (espacamentoX / 2);
-                    double posicionY = minY + deslocamentoY + (j * espacamentoY) + (espacamentoY / 2);
+                    double posicionX = minX + (i * espacamentoX) + (espacamentoX / 2);
+                    double posicionY = minY + (j * espacamentoY) + (espacamentoY / 2);
 
                     // Criar a posição do sprinkler no ambiente com a elevação fornecida
                     XYZ posicao = new XYZ(posicionX, posicionY, elevacaoSPK);

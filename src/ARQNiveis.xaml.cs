@@ -120,7 +120,8 @@ namespace LORVARA
                         // with the names set below.
                         ModificarNivel(TB_TagTerreo.Text, NivelTerreo);
 
-                        Transaction criarNiveis = new Transaction(_Metodos.RevitDB_Document, "Criar Níveis");
+                        // Disposed at the end of this block: a failure before Commit rolls it back.
+                        using Transaction criarNiveis = new Transaction(_Metodos.RevitDB_Document, "Criar Níveis");
                         criarNiveis.Start();
                         // The first basement sits one storey below the ground level, and each
                         // later one sits another storey lower. With ground 0 m and a 3 m height
@@ -231,8 +232,8 @@ namespace LORVARA
 
         /// <summary>
         /// Gives the level named nomeNivel the elevation novaAltura (internal units), or creates
-        /// it, and then deletes every other level. Errors are shown here and not rethrown, so
-        /// callers carry on as if it had succeeded.
+        /// it, and then deletes every other level. Errors are shown here and rethrown, so callers
+        /// stop.
         /// </summary>
         private void ModificarNivel(string nomeNivel, double novaAltura)
         {
@@ -288,6 +289,7 @@ namespace LORVARA
             catch (Exception err)
             {
                 MessageBox.Show("Erro\n(ModificarNivel)\n" + err.Message);
+                throw;
             }
         }
 
@@ -545,25 +547,26 @@ namespace LORVARA
 
                     if (peDireitoCobertura != 0)
                     {
-                        // Top of the typical floors, e.g. 3 + 2.8 × 3 = 11.4.
-                        TB_NivelCobertura.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo).ToString();
+                        // Top of the typical floors, e.g. 3 + 2.8 × 3 = 11.4; with no typical
+                        // floors, the top of the ground storey.
+                        TB_NivelCobertura.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo).ToString();
                     }
 
                     if (peDireitoBarrilete != 0)
                     {
                         // Each higher row adds the heights of the rows below it, e.g. 11.4 + 3 =
                         // 14.4.
-                        TB_NivelBarrilete.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura).ToString();
+                        TB_NivelBarrilete.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura).ToString();
                     }
 
                     if (peDireitoCasaMaquinas != 0)
                     {
-                        TB_NivelCasaMaquinas.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete).ToString();
+                        TB_NivelCasaMaquinas.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete).ToString();
                     }
 
                     if (peDireitoReservatorio != 0)
                     {
-                        TB_NivelReservatorio.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete + peDireitoCasaMaquinas).ToString();
+                        TB_NivelReservatorio.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete + peDireitoCasaMaquinas).ToString();
                     }
                 }
             }
@@ -621,7 +624,7 @@ namespace LORVARA
 
                         if (!plantaDePisoJaExiste)
                         {
-                            Transaction transaction = new Transaction(_Metodos.RevitDB_Document, "Criar Planta de Piso");
+                            using Transaction transaction = new Transaction(_Metodos.RevitDB_Document, "Criar Planta de Piso");
                             transaction.Start();
 
                             FilteredElementCollector viewFamilyTypesCollector = new FilteredElementCollector(_Metodos.RevitDB_Document);
@@ -646,8 +649,8 @@ namespace LORVARA
                             {
                                 ViewPlan novaPlantaDePiso = ViewPlan.Create(_Metodos.RevitDB_Document, plantaDePisoTypeId, nivel.Id);
                                 // The view takes the level's name. This throws if a plan of that
-                                // type already has the name, and the catch then rolls back the
-                                // whole group.
+                                // type already has the name; this transaction is then rolled back
+                                // as it is disposed, and the catch rolls back the whole group.
                                 novaPlantaDePiso.Name = nivel.Name;
                             }
 

@@ -65,6 +65,8 @@ namespace LORVARA
                     using (Transaction tr = new Transaction(doc, "Inserir Quadro Informativo"))
                     {
                         tr.Start();
+                        // A type with no instance in the model yet is inactive and cannot be placed.
+                        if (!tipoMemorial.IsActive) tipoMemorial.Activate();
                         FamilyInstance windowInstance = doc.Create.NewFamilyInstance(point, tipoMemorial, doc.ActiveView);
                         tr.Commit();
                     }

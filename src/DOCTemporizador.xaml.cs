@@ -95,7 +95,9 @@ namespace LORVARA
                         double tempoJobFromDatabase = reader.GetDouble(0); // Índice da coluna "tempoJob"
                         if (tempoInicio != default)
                         {
-                            double tempoDecorrido = tempoJobFromDatabase + (DateTime.Now - tempoInicio).TotalSeconds;
+                            // tempoInicio already includes the saved time; a stopped timer shows
+                            // the saved total.
+                            double tempoDecorrido = timer.IsEnabled ? (DateTime.Now - tempoInicio).TotalSeconds : tempoJobFromDatabase;
                             AtualizarLblHoras(tempoDecorrido);
                         }
                         reader.Close();
@@ -115,8 +117,11 @@ namespace LORVARA
             // last save would be lost.
             if (!timer.IsEnabled)
             {
-                TimeSpan tempoSalvo = await RecuperarTempoSalvoNoBancoDeDados();
-                double tempoSalvoEmSegundos = tempoSalvo.TotalSeconds;
+                // A failed read does not start the timer, so stopping cannot overwrite the saved
+                // total with this session alone.
+                TimeSpan? tempoSalvo = await RecuperarTempoSalvoNoBancoDeDados();
+                if (tempoSalvo == null) return;
+                double tempoSalvoEmSegundos = tempoSalvo.Value.TotalSeconds;
 
                 // Moves the start back by the saved total so elapsed time continues from it, e.g.
                 // 600 saved seconds makes the label start at 00:10:00.
@@ -171,10 +176,10 @@ namespace LORVARA
 
         }
 
-        private async Task<TimeSpan> RecuperarTempoSalvoNoBancoDeDados()
+        private async Task<TimeSpan?> RecuperarTempoSalvoNoBancoDeDados()
         {
-            // Stays zero when no row matches or the read fails, so the timer then counts from
-            // 00:00:00.
+            // Stays zero when no row matches, so the timer then counts from 00:00:00. A failed
+            // read gives null.
             TimeSpan tempoSalvo = TimeSpan.Zero;
 
             try
@@ -198,6 +203,7 @@ namespace LORVARA
             {
                 MostrarErro("Erro ao recuperar tempo do banco de dados", err);
                 MessageBox.Show($"Temporizador parado!");
+                return null;
             }
 
             return tempoSalvo;

@@ -53,8 +53,9 @@ namespace LORVARA
                             stringBuilder.Append("\n" + elem.Name);
 
                             // The parameter is looked up by raw built-in id, so an element without
-                            // it yields null here.
+                            // it yields null here and is skipped.
                             Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
+                            if (param == null) continue;
                             Parameter val;
                             if (param.AsString() == Global.TrechoDT)
                             {

@@ -49,8 +49,10 @@ namespace LORVARA
                             Element elem = RevitDB_Document.GetElement(id);
                             stringBuilder.Append("\n" + elem.Name);
 
-                            // Raw built-in id lookup; elements lacking this parameter return null.
+                            // Raw built-in id lookup; elements lacking this parameter return null
+                            // and are skipped.
                             Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
+                            if (param == null) continue;
                             Parameter val;
                             if (param.AsString() == Global.TrechoDT)
                             {

@@ -103,7 +103,9 @@ namespace LORVARA
 
             // Configurar o ícone para o subitem
             Image icon = new Image();
-            icon.Source = new BitmapImage(new Uri(iconPath));
+            // A symbol without an icon file (no ELEM_ICON, or a name that is not in Resources)
+            // gets no image.
+            if (System.IO.File.Exists(iconPath)) icon.Source = new BitmapImage(new Uri(iconPath));
             subItem.Icon = icon;
 
             // Configurar o estilo para o subitem

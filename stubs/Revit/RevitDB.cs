@@ -225,6 +225,8 @@ namespace Autodesk.Revit.DB
         public Family Family { get; }
         public string FamilyName => Family.Name;
         public IEnumerable<Parameter> ParametersMap => Parameters;
+        public bool IsActive { get; private set; }
+        public void Activate() => IsActive = true;
     }
 
     public class FamilyInstance : Element

@@ -54,6 +54,22 @@ namespace LORVARA.Tests
             Assert.Equal(new[] { "DTBI-RI", "BI-RI" }, elementos.Select(e => e.get_Parameter(Comentarios).AsString()));
         }
 
+        [Theory]
+        [InlineData("BI-PA")]
+        [InlineData("BI-RI")]
+        public void ElementoSemComentarios_NaoImpedeMarcarOsOutros(string trecho)
+        {
+            var (dados, elementos) = Modelo("X");
+            UIDocument uiDoc = dados.Application.ActiveUIDocument;
+            Element parede = uiDoc.Document.Add(new Element("Parede"));
+            uiDoc.Selection.SetElementIds(new List<ElementId> { parede.Id, elementos[0].Id });
+
+            IExternalCommand comando = trecho == "BI-PA" ? new RP_BiPa() : new RP_BiRi();
+            Assert.Equal(Result.Succeeded, Executar(comando, dados));
+
+            Assert.Equal(trecho, elementos[0].get_Parameter(Comentarios).AsString());
+        }
+
         [Fact]
         public void BiPa_SelecaoCancelada_NaoAlteraNada()
         {

@@ -142,41 +142,52 @@ namespace LORVARA
             // Verificar se a caixa de textos está vazia
             if (TB_Teste.Text == "") return;
 
-            string[] r = TB_Teste.Text.Split(';');
-            foreach (string item in r)
+            // Cada teste mostra só os seus resultados
+            Compativel = string.Empty;
+
+            try
             {
-                string[] div = item.Split(':');
+                string[] r = TB_Teste.Text.Split(';');
+                foreach (string item in r)
+                {
+                    string[] div = item.Split(':');
 
-                double areaUsuario = double.Parse(div[0]);
-                double alturaUsuario = double.Parse(div[1]);
-                string divisaoUsuario = div[2];
-                double volumeM3Usuario = double.Parse(div[3]);
-                double extensaoUsuario = double.Parse(div[4]);
-                int recipienteNumero = int.Parse(div[5]);
-                double volumeKGUsuario = double.Parse(div[6]);
-                string estadoUsuario = div[7];
-                int pavimentoUsuario = int.Parse(div[8]);
-                int subsoloUsuario = int.Parse(div[9]);
-                int edificacaoUsuario = int.Parse(div[10]);
-                int loteUsuario = int.Parse(div[11]);
+                    double areaUsuario = double.Parse(div[0]);
+                    double alturaUsuario = double.Parse(div[1]);
+                    string divisaoUsuario = div[2];
+                    double volumeM3Usuario = double.Parse(div[3]);
+                    double extensaoUsuario = double.Parse(div[4]);
+                    int recipienteNumero = int.Parse(div[5]);
+                    double volumeKGUsuario = double.Parse(div[6]);
+                    string estadoUsuario = div[7];
+                    int pavimentoUsuario = int.Parse(div[8]);
+                    int subsoloUsuario = int.Parse(div[9]);
+                    int edificacaoUsuario = int.Parse(div[10]);
+                    int loteUsuario = int.Parse(div[11]);
 
-                await medidasProtecao(
-                    areaUsuario,
-                    alturaUsuario,
-                    divisaoUsuario,
-                    volumeM3Usuario,
-                    extensaoUsuario,
-                    recipienteNumero,
-                    volumeKGUsuario,
-                    estadoUsuario,
-                    pavimentoUsuario,
-                    subsoloUsuario,
-                    edificacaoUsuario,
-                    loteUsuario
-                );
+                    await medidasProtecao(
+                        areaUsuario,
+                        alturaUsuario,
+                        divisaoUsuario,
+                        volumeM3Usuario,
+                        extensaoUsuario,
+                        recipienteNumero,
+                        volumeKGUsuario,
+                        estadoUsuario,
+                        pavimentoUsuario,
+                        subsoloUsuario,
+                        edificacaoUsuario,
+                        loteUsuario
+                    );
+                }
+
+                TB_Compativel.Text = Compativel;
             }
-
-            TB_Compativel.Text = Compativel;
+            catch (Exception ex)
+            {
+                // Texto de teste fora do formato (campo vazio ou não numérico)
+                MessageBox.Show("Erro no texto de teste!\n" + ex.Message);
+            }
         }
 
         private async Task medidasProtecao(
@@ -273,7 +284,8 @@ namespace LORVARA
                 }
             }
 
-            // Obter o ID da regras_grupo e as MedidasRG
+            // Obter o ID da regras_grupo e as MedidasRG (sem regra compatível, nenhum grupo)
+            IdRG = 0;
             string queryRG = @"SELECT id, nome_grupo, medidas_grupo FROM regras_grupo WHERE formula = @formula AND estado = @estadoUsuario";
 
             try

@@ -17,7 +17,14 @@ namespace LORVARA {
         /// <summary>
         /// Fills the table list from the schema rows read on the open connection.
         /// </summary>
-        public async Task InicializarComboBoxTabelas() => comboBoxTabelas.ItemsSource = await ObterTabelasDoBancoDeDados();
+        public async Task InicializarComboBoxTabelas() {
+            try {
+                comboBoxTabelas.ItemsSource = await ObterTabelasDoBancoDeDados();
+            }
+            catch (Exception ex) {
+                MessageBox.Show(ex.Message);
+            }
+        }
         public BancoDados() {
             InitializeComponent();
             // Not awaited, so the constructor returns before the list arrives and the box fills
@@ -49,9 +56,12 @@ namespace LORVARA {
                 // it Added so saving inserts it.
                 dados.Rows.Add(newRow);
 
-                // Atualize o DataGrid para refletir a nova linha
-                dataGrid.SelectedItem = newRow;
-                dataGrid.ScrollIntoView(newRow);
+                // Atualize o DataGrid para refletir a nova linha: os itens do DataGrid são as
+                // linhas da DataView, e a edição começa na primeira célula da nova linha.
+                DataRowView novaLinha = dados.DefaultView.Cast<DataRowView>().First(linha => linha.Row == newRow);
+                dataGrid.SelectedItem = novaLinha;
+                dataGrid.ScrollIntoView(novaLinha);
+                dataGrid.CurrentCell = new DataGridCellInfo(novaLinha, dataGrid.Columns[0]);
 
                 dataGrid.BeginEdit();
             }
@@ -63,6 +73,9 @@ namespace LORVARA {
         }
 
         private void DataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e) {
+            // Uma edição cancelada (Esc) não grava o texto digitado.
+            if (e.EditAction == DataGridEditAction.Cancel) return;
+
             int colunaIndex = e.Column.DisplayIndex;
             string nomeColuna = e.Column.Header.ToString();
             string valorEditado = "";
@@ -81,7 +94,8 @@ namespace LORVARA {
             }
         }
         private async void btnExcluir_Click(object sender, RoutedEventArgs e) {
-            if (dataGrid.SelectedItem != null) {
+            // A linha em branco de nova linha do DataGrid não é uma DataRowView e não se exclui.
+            if (dataGrid.SelectedItem is DataRowView) {
                 MessageBoxResult result = MessageBox.Show("Tem certeza de que deseja excluir a linha selecionada?", "Confirmação", MessageBoxButton.YesNo);
 
                 if (result == MessageBoxResult.Yes) {
@@ -98,8 +112,17 @@ namespace LORVARA {
         private async void SalvarAlteracoes() {
             // Needs a selected table, since adapter and dados are set only then, and it sends
             // every pending added, changed and deleted row.
-            adapter.Update(dados);
-            await _Metodos.MostrarMensagem(L_MensagemAviso, "Salvo!");
+            if (adapter == null) {
+                await _Metodos.MostrarMensagem(L_MensagemAviso, "Selecione uma tabela.");
+                return;
+            }
+            try {
+                adapter.Update(dados);
+                await _Metodos.MostrarMensagem(L_MensagemAviso, "Salvo!");
+            }
+            catch (Exception ex) {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         internal static async Task<List<string>> ObterTabelasDoBancoDeDados()  {

@@ -161,9 +161,9 @@ namespace LORVARA
         {
             string TextoDigitado = CB_classificacao.Text;
 
-            // The typed text is inserted straight into the RowFilter expression, so a quote in it
-            // makes the filter invalid. dataTable is the table carregarComboBox loaded.
-            dataTable.DefaultView.RowFilter = "descricao_exemplo like '%" + TextoDigitado + "%'";
+            // The typed text goes inside a quoted RowFilter literal, so its quotes are doubled.
+            // dataTable is the table carregarComboBox loaded.
+            dataTable.DefaultView.RowFilter = "descricao_exemplo like '%" + TextoDigitado.Replace("'", "''") + "%'";
 
             CB_classificacao.ItemsSource = dataTable.DefaultView;
         }
@@ -752,7 +752,7 @@ namespace LORVARA
 
                 await _Metodos.AbrirConexao();
 
-                var reader = await cmd.ExecuteReaderAsync();
+                using var reader = await cmd.ExecuteReaderAsync();
                 while (await reader.ReadAsync())
                 {
                     var formula = reader.GetString(0);
@@ -816,7 +816,8 @@ namespace LORVARA
                 }
             }
 
-            // PEGAR IDRG APENAS UM NUMERO E MEDIDAS DE PROTEÇÃO
+            // PEGAR IDRG APENAS UM NUMERO E MEDIDAS DE PROTEÇÃO (SEM REGRA COMPATÍVEL, NENHUM GRUPO)
+            IdRG = 0;
             string query2 = "SELECT id, nome_grupo, medidas_grupo FROM regras_grupo WHERE formula = @formula AND estado = @estadoUsuario";
 
             // CONSTRUÇÃO DOS PARÂMETROS
@@ -857,7 +858,7 @@ namespace LORVARA
 
                 await _Metodos.AbrirConexao();
 
-                var reader = await cmd.ExecuteReaderAsync();
+                using var reader = await cmd.ExecuteReaderAsync();
                 while (await reader.ReadAsync())
                 {
                     FormulasRGI.Add(reader.GetString(0));
@@ -1147,7 +1148,7 @@ namespace LORVARA
 
                 await _Metodos.AbrirConexao();
 
-                var reader = await cmd.ExecuteReaderAsync();
+                using var reader = await cmd.ExecuteReaderAsync();
 
                 while (await reader.ReadAsync())
                 {

@@ -38,7 +38,7 @@ namespace LORVARA
                     cmd.Parameters.AddWithValue("@DO_Id", _Metodos.DivisaoId);
                     cmd.Parameters.AddWithValue("@Risco", _Metodos.RiscoDefinido);
                     await _Metodos.AbrirConexao();
-                    var reader = await cmd.ExecuteReaderAsync();
+                    using var reader = await cmd.ExecuteReaderAsync();
                     if (reader is MySqlDataReader mysqlReader && mysqlReader.HasRows)
                     {
                         DataTable dt = new();

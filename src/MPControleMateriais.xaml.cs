@@ -60,9 +60,8 @@ namespace LORVARA
                 MySqlCommand cmd = new(query, _Metodos.mySqlConnection);
                 cmd.Parameters.AddWithValue("@DO_Id", CB_Divisao.SelectedValue);
                 await _Metodos.AbrirConexao();
-                var reader = await cmd.ExecuteReaderAsync();
-                // With no rows the grid keeps the previous division's results, and "Concluído!" is
-                // still shown.
+                using var reader = await cmd.ExecuteReaderAsync();
+                // With no rows the grid is emptied, so it never shows another division's results.
                 if(reader is MySqlDataReader mysqlReader && mysqlReader.HasRows)
                 {
                     DataTable dt = new();
@@ -71,6 +70,7 @@ namespace LORVARA
                     reader.Close();
                     mysqlReader.Close();
                 }
+                else dataGridView8.ItemsSource = null;
                 await _Metodos.MostrarMensagem(L_MensagemAviso, "Concluído!");
             }
             catch (MySqlException ex)

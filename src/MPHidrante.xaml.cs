@@ -547,6 +547,8 @@ namespace LORVARA
                 List<Element> levelList = new List<Element>();
                 FilteredElementCollector LevelNameList = new FilteredElementCollector(_Metodos.RevitDB_Document);
                 levelList.AddRange(LevelNameList.OfClass(typeof(Level)).ToElements());
+                // Only the elevation of this element's own level is used below.
+                Parameter ElevacaoNivel = null;
                 if (PrmNiveis != null && PrmNiveis.HasValue)
                 {
                     foreach (Element level in levelList)
@@ -558,7 +560,7 @@ namespace LORVARA
                         {
                             // The variable is reused here to hold the level's elevation parameter,
                             // not a loss.
-                            PrmPerdaDeCarga = level.LookupParameter(TB_LP_Elevacao.Text);
+                            PrmPerdaDeCarga = ElevacaoNivel = level.LookupParameter(TB_LP_Elevacao.Text);
                             if (PrmPerdaDeCarga != null)
                             {
                                 switch (Matriz)
@@ -574,9 +576,8 @@ namespace LORVARA
                             }
                             else
                             {
-                                // If the level lacks the elevation parameter, its id is logged.
-                                // The Elevacao field then keeps whatever an earlier element or run
-                                // stored.
+                                // If the level lacks the elevation parameter, its id is logged and
+                                // this element's elevation is not computed.
                                 ElementId ID_Trecho = level.Id;
                                 // Armazena o ID da instância em uma lista
                                 idsInstancias.Add(ID_Trecho.ToString());
@@ -587,7 +588,7 @@ namespace LORVARA
                     }
                 }
                 double ValueHid_E = 0;
-                if (PrmElev_Niveis != null && PrmElev_Niveis.HasValue)
+                if (PrmElev_Niveis != null && PrmElev_Niveis.HasValue && ElevacaoNivel != null)
                 {
                     // Element offset plus level elevation, both in internal units, then converted
                     // to metres. Each matching element overwrites the result, so the last one
@@ -595,8 +596,7 @@ namespace LORVARA
                     double ValueElv = PrmElev_Niveis.AsDouble();
                     switch (Matriz)
                     {
-                        // Elevacao_1Hid must have been set by a matching level in this or an
-                        // earlier element. A null value throws here, outside any try.
+                        // Elevacao_1Hid was set just above from this element's level.
                         case 1: ValueHid_E = ValueElv + Elevacao_1Hid.AsDouble(); SumElevacao_1Hid = UnitUtils.ConvertFromInternalUnits(ValueHid_E, UnitTypeId.Meters); break;
                         case 2: ValueHid_E = ValueElv + Elevacao_2Hid.AsDouble(); SumElevacao_2Hid = UnitUtils.ConvertFromInternalUnits(ValueHid_E, UnitTypeId.Meters); break;
                         case 3: ValueHid_E = ValueElv + Elevacao_3Hid.AsDouble(); SumElevacao_3Hid = UnitUtils.ConvertFromInternalUnits(ValueHid_E, UnitTypeId.Meters); break;
@@ -953,7 +953,7 @@ namespace LORVARA
                 LblMensagem.Content = "Informe um valor numérico válido!";
             }
             //Caso a verificação falhe, exibe o erro na TextBox TB_QtdHid
-            else if (!double.TryParse(TB_QtdHid.Text, out _) || TB_QtdHid.Text == "QTD simultânea")
+            else if (!int.TryParse(TB_QtdHid.Text, out _) || TB_QtdHid.Text == "QTD simultânea")
             {
                 TB_QtdHid.Focus();
                 LblMensagem.Content = "Informe um valor numérico válido!";
@@ -998,6 +998,7 @@ namespace LORVARA
                 PdC_BiRi_OPF = 0;
 
                 CTIU = 0;
+                idsInstancias.Clear();
 
                 // Parameters must be looked up before clearing, because clearing works on the
                 // fields this fills.

@@ -68,7 +68,8 @@ namespace LORVARA
 
                 if (numbers.Length >= 2)
                 {
-                    TB_CadastroTelefone.Text = "(" + numbers.Substring(0, 2) + ")";
+                    // O ")" só entra com o terceiro dígito, para que o DDD possa ser apagado
+                    TB_CadastroTelefone.Text = "(" + numbers.Substring(0, 2) + (numbers.Length > 2 ? ")" : "");
                     if (numbers.Length > 2)
                     {
                         TB_CadastroTelefone.Text += numbers.Substring(2, Math.Min(5, numbers.Length - 2));
@@ -150,7 +151,9 @@ namespace LORVARA
                     }
                     catch (Exception ex)
                     {
+                        // Sem a verificação do e-mail, o cadastro não segue
                         _Metodos.LogError(ex, $"Erro ao executar a consulta:\n{query}");
+                        return;
                     }
                     // Obter a data e hora
                     DateTime DateTimeNow = DateTime.Now;

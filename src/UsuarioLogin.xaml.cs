@@ -132,10 +132,14 @@ namespace LORVARA
                     return;
                 }
                 else
+                {
+                    ViewModel.MostrarGifCarregamento = false; // Ocultar o gif de carregamento
                     await _Metodos.MostrarMensagem(L_MensagemAviso, "Credenciais inválidas.");
+                }
             }
             catch (Exception ex)
             {
+                ViewModel.MostrarGifCarregamento = false; // Ocultar o gif de carregamento
                 _Metodos.LogError(ex, $"Erro ao executar a consulta:\n{query}");
             }
         }

@@ -53,7 +53,7 @@ namespace LORVARA
 
                 await _Metodos.AbrirConexao();
 
-                var reader = await cmd.ExecuteReaderAsync();
+                using var reader = await cmd.ExecuteReaderAsync();
 
                 if (reader is MySqlDataReader mysqlReader && mysqlReader.Read())
                 {
@@ -77,6 +77,8 @@ namespace LORVARA
                 if (DG_Loja.SelectedItems.Count > 0)
                 {
                     var linhasSelecionadas = DG_Loja.SelectedItems;
+                    // Itens de uma compra anterior que não terminou não entram nesta
+                    ListaCompra.Clear();
                     List<string> nome_produtos = new List<string>();
                     List<string> precos = new List<string>();
                     decimal PrecoTotal = 0;
@@ -314,11 +316,15 @@ namespace LORVARA
                     long.TryParse(rowView["Id Pagamento"]?.ToString(), out long IdPagamento);
                     if (IdPagamento > 0)
                     {
+                        // Sem resposta da API (o erro já foi mostrado), o status gravado fica como está
+                        string payment_status = await VerificarCompra(IdPagamento);
+                        if (payment_status == null) return;
+
                         string query = "UPDATE compras SET payment_status = @payment_status WHERE id_compra = @id_compra ";
 
                         MySqlCommand cmd = new MySqlCommand(query, _Metodos.mySqlConnection);
                         cmd.Parameters.AddWithValue("@id_compra", rowView["id_compra"]);
-                        cmd.Parameters.AddWithValue("@payment_status", await VerificarCompra(IdPagamento));
+                        cmd.Parameters.AddWithValue("@payment_status", payment_status);
 
                         await _Metodos.AbrirConexao();
 

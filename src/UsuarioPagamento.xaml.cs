@@ -138,8 +138,10 @@ namespace LORVARA
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                // O pagamento pode já ter sido feito: o erro ao registrá-lo é mostrado
+                MessageBox.Show(ex.Message, "Erro ao registrar a compra!");
                 this.Close();
             }
         }
@@ -158,6 +160,10 @@ namespace LORVARA
             catch (FormatException ex)
             {
                 MessageBox.Show(ex.Message, "Erro no payment_id!");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Erro ao verificar a compra!");
             }
         }
     }

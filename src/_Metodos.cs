@@ -169,7 +169,14 @@ namespace LORVARA
             else
                 mySqlConnection = new MySqlConnection(Environment.GetEnvironmentVariable("LORVARA_CONNECTION") ?? connectionString2);
 
-            await AbrirConexao();
+            try
+            {
+                await AbrirConexao();
+            }
+            catch (Exception)
+            {
+                // A falha já foi mostrada em AbrirConexao; cada consulta tenta abrir de novo
+            }
         }
 
         public static async Task AbrirConexao()
@@ -182,6 +189,8 @@ namespace LORVARA
             catch (Exception ex)
             {
                 MessageBox.Show("Erro ao abrir a conexão: " + ex.Message);
+                // Quem chamou não segue com a conexão fechada
+                throw;
             }
         }
 
@@ -278,7 +287,7 @@ namespace LORVARA
                 MySqlCommand cmd = new MySqlCommand(query, mySqlConnection);
                 if (parametroValor != null) cmd.Parameters.AddWithValue("@parametro", parametroValor);
                 await AbrirConexao();
-                DbDataReader reader = await cmd.ExecuteReaderAsync();
+                using DbDataReader reader = await cmd.ExecuteReaderAsync();
 
                 while (await reader.ReadAsync())
                 {
@@ -330,8 +339,6 @@ namespace LORVARA
                             {
                                 T resultado = (T)reader.GetValue(0);
                                 resultados.Add(resultado);
-
-                                MessageBox.Show(resultado.ToString());
                             }
                             else
                             {
@@ -354,8 +361,6 @@ namespace LORVARA
 
                                 // Adicione o objeto resultante à lista de resultados
                                 resultados.Add(resultObject);
-
-                                MessageBox.Show(resultObject.ToString());
                             }
                         }
                     }
@@ -365,6 +370,7 @@ namespace LORVARA
                         MessageBox.Show("Erro ao ler dados do banco de dados: " + ex.Message);
                     }
                 }
+                await reader.CloseAsync();
                 return resultados;
             }
             catch (MySqlException err)

@@ -539,6 +539,10 @@ namespace LORVARA
                         TB_NivelSubsolo.Text = (NivelTerreo - peDireitoSubsolo).ToString();
                     }
 
+                    // The typical floors start one ground storey above the ground level, and the rows
+                    // above count from there, also when there are no typical floors.
+                    NivelPavimentoTipo = NivelTerreo + peDireitoTerreo;
+
                     if (peDireitoPavimentoTipo != 0)
                     {
                         // E.g. ground 0 with a ground storey of 3 gives 3.
@@ -547,26 +551,25 @@ namespace LORVARA
 
                     if (peDireitoCobertura != 0)
                     {
-                        // Top of the typical floors, e.g. 3 + 2.8 × 3 = 11.4; with no typical
-                        // floors, the top of the ground storey.
-                        TB_NivelCobertura.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo).ToString();
+                        // Top of the typical floors, e.g. 3 + 2.8 × 3 = 11.4.
+                        TB_NivelCobertura.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo).ToString();
                     }
 
                     if (peDireitoBarrilete != 0)
                     {
                         // Each higher row adds the heights of the rows below it, e.g. 11.4 + 3 =
                         // 14.4.
-                        TB_NivelBarrilete.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura).ToString();
+                        TB_NivelBarrilete.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura).ToString();
                     }
 
                     if (peDireitoCasaMaquinas != 0)
                     {
-                        TB_NivelCasaMaquinas.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete).ToString();
+                        TB_NivelCasaMaquinas.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete).ToString();
                     }
 
                     if (peDireitoReservatorio != 0)
                     {
-                        TB_NivelReservatorio.Text = (NivelTerreo + peDireitoTerreo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete + peDireitoCasaMaquinas).ToString();
+                        TB_NivelReservatorio.Text = (NivelPavimentoTipo + peDireitoPavimentoTipo * numeroPavimentoTipo + peDireitoCobertura + peDireitoBarrilete + peDireitoCasaMaquinas).ToString();
                     }
                 }
             }

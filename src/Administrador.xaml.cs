@@ -456,21 +456,21 @@ namespace LORVARA
             try
             {
                 // Script C# com a condição interpolada
-                string scriptCode = $@"
-            int area = {(int)areaUsuario};
-            int altura = {(int)alturaUsuario};
+                string scriptCode = FormattableString.Invariant($@"
+            double area = {areaUsuario};
+            double altura = {alturaUsuario};
             string divisao  = {SymbolDisplay.FormatLiteral(grupo.ToUpper(), true)};
-            int liquidos = {(int)volumeM3Usuario};
-            int volume = {(int)volumeM3Usuario};
-            int extensao = {(int)extensaoUsuario};
+            double liquidos = {volumeM3Usuario};
+            double volume = {volumeM3Usuario};
+            double extensao = {extensaoUsuario};
             int recipiente = {recipienteNumero};
-            int gases = {(int)volumeKGUsuario};
+            double gases = {volumeKGUsuario};
             string estado = {SymbolDisplay.FormatLiteral(estadoUsuario, true)};
             int pavimento = {pavimentoUsuario};
             int subsolo = {subsoloUsuario};
             int edificacao = {edificacaoUsuario};
             int lote = {loteUsuario};
-            {condicaoPai}";
+            {condicaoPai}");
 
                 // Compilar o script para que a variável "area" seja reconhecida
                 var script = CSharpScript.Create<bool>(scriptCode, null, null, null);

@@ -296,11 +296,10 @@ namespace LORVARA
 
                 // VALIDAR CAMPOS: OBJETIVO, INICIO, CONCLUSÃO, EDIFICAÇÃO
                 string[] camposParaValidar = { "Ocupação", "Estado", "Objetivo", "data_inicio", "data_conclusao", "data_edificacao" };
-                // Validar is async void and is not awaited, so a failed check only shows a message
-                // and execution continues. "Estado" has no branch in Validar and is ignored.
+                // "Estado" has no branch in Validar and is ignored.
                 foreach (string campo in camposParaValidar)
                 {
-                    Validar(campo);
+                    if (!await Validar(campo)) return;
                 }
 
                 // This must run before medidasProtecao, because it sets DivisaoProjeto, which is
@@ -339,7 +338,7 @@ namespace LORVARA
         }
 
         // VALIDAR OS CAMPOS DIGITADOS (INTERNO)
-        public async void Validar(string validar)
+        public async Task<bool> Validar(string validar)
         {
             // CAMPO DE OCUPAÇÃO
             if (validar == "Ocupação")
@@ -348,7 +347,7 @@ namespace LORVARA
                 {
                     await _Metodos.MostrarMensagem(L_MensagemAviso, "Campo ocupação vazio!");
                     CB_classificacao.Focus();
-                    return;
+                    return false;
                 }
             }
             // CAMPO DO OBJETIVO
@@ -358,7 +357,7 @@ namespace LORVARA
                 {
                     await _Metodos.MostrarMensagem(L_MensagemAviso, "Selecione o objetivo!");
                     CB_Objetivo.Focus();
-                    return;
+                    return false;
                 }
             }
             // CAMPO DATA INICIO
@@ -368,7 +367,7 @@ namespace LORVARA
                 {
                     await _Metodos.MostrarMensagem(L_MensagemAviso, "Defina a data!");
                     dateTimePicker1.Focus();
-                    return;
+                    return false;
                 }
             }
             // CAMPO DATA CONCLUSÃO
@@ -378,7 +377,7 @@ namespace LORVARA
                 {
                     await _Metodos.MostrarMensagem(L_MensagemAviso, "Defina a data!");
                     dateTimePicker2.Focus();
-                    return;
+                    return false;
                 }
             }
             // CAMPO DATA EDIFICAÇÃO
@@ -388,9 +387,10 @@ namespace LORVARA
                 {
                     await _Metodos.MostrarMensagem(L_MensagemAviso, "Defina a data!");
                     dateTimePicker3.Focus();
-                    return;
+                    return false;
                 }
             }
+            return true;
         }
 
         // FUNÇÃO QUE ACTIONA A AÇÃO E SOMA OS VALORES DIGITADOS (INTERNO)
@@ -498,7 +498,7 @@ namespace LORVARA
                 string[] camposParaValidar = { "Ocupação", "Estado", "Objetivo", "data_inicio", "data_conclusao", "data_edificacao" };
                 foreach (string campo in camposParaValidar)
                 {
-                    Validar(campo);
+                    if (!await Validar(campo)) return;
                 }
 
                 // Retorno é o Job salvo, recarregado ao voltar de uma página de medidas.
@@ -606,7 +606,7 @@ namespace LORVARA
                 string[] camposParaValidar = { "Ocupação", "Estado", "Objetivo", "data_inicio", "data_conclusao", "data_edificacao" };
                 foreach (string campo in camposParaValidar)
                 {
-                    Validar(campo);
+                    if (!await Validar(campo)) return;
                 }
 
                 // The report file is recreated each time at a fixed shared path, so a second
@@ -1194,21 +1194,21 @@ namespace LORVARA
                 string estadoScript = (estadoUsuario ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
 
                 // SCRIPT C#
-                string scriptCode = $@"
-            int area = {(int)areaUsuario};
-            int altura = {(int)alturaUsuario};
+                string scriptCode = FormattableString.Invariant($@"
+            double area = {areaUsuario};
+            double altura = {alturaUsuario};
             string divisao  = ""{divisaoScript}"";
-            int liquidos = {(int)volumeM3Usuario};
-            int volume = {(int)volumeM3Usuario};
-            int extensao = {(int)extensaoUsuario};
+            double liquidos = {volumeM3Usuario};
+            double volume = {volumeM3Usuario};
+            double extensao = {extensaoUsuario};
             int recipiente = {recipienteNumero};
-            int gases = {(int)volumeKGUsuario};
+            double gases = {volumeKGUsuario};
             string estado = ""{estadoScript}"";
             int pavimento = {pavimentoUsuario};
             int subsolo = {subsoloUsuario};
             int edificacao = {edificacaoUsuario};
             int lote = {loteUsuario};
-            {condicaoPai}";
+            {condicaoPai}");
 
                 // The script must end in an expression of type bool. If it produces anything else,
                 // or fails to compile, the catch below shows a message and the formula counts as

@@ -151,8 +151,8 @@ namespace LORVARA
 
                         for (int i = 1; i <= numeroPavimentoTipo; i++)
                         {
-                            Level levelTerreo = Autodesk.Revit.DB.Level.Create(_Metodos.RevitDB_Document, nivelAtual);
-                            levelTerreo.Name = TB_TagPavimentoTipo.Text + " " + i;
+                            Level levelPavimentoTipo = Autodesk.Revit.DB.Level.Create(_Metodos.RevitDB_Document, nivelAtual);
+                            levelPavimentoTipo.Name = TB_TagPavimentoTipo.Text + " " + i;
 
                             nivelAtual += peDireitoPavimentoTipo;
                         }

@@ -957,7 +957,7 @@ namespace LORVARA
 
             #region REGEX 3 (TRAUMAR CARACTERES)
 
-            // measures_grupo holds measure ids separated by colons, and medidas_resultado holds
+            // medidas_grupo holds measure ids separated by colons, and medidas_resultado holds
             // one result per id separated by commas. The two are paired by position, so both lists
             // must have the same length. When the lengths differ, a message is shown and an index
             // past the shorter list throws, which the catch reports as a matrix error.

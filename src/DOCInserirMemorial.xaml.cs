@@ -45,7 +45,7 @@ namespace LORVARA
                     usuarioPainel.Close();
                 }
 
-                string TipoMemorial = CB_TipoMemorial.SelectedItem.ToString();
+                string nomeMemorial = CB_TipoMemorial.SelectedItem.ToString();
                 Selection sel = _Metodos.RevitUI_UIDocument.Selection;
                 // PickPoint throws if the user cancels the pick; the catch below shows that
                 // exception's message and nothing is inserted.
@@ -57,7 +57,7 @@ namespace LORVARA
                 // category is never found here.
                 FilteredElementCollector facoll = new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_GenericModel).WhereElementIsElementType();
                 //Filtrar Memorial
-                FamilySymbol tipoMemorial = facoll.Cast<FamilySymbol>().FirstOrDefault(s => s.Name == TipoMemorial);
+                FamilySymbol tipoMemorial = facoll.Cast<FamilySymbol>().FirstOrDefault(s => s.Name == nomeMemorial);
                 if (tipoMemorial != null)
                 {
                     // Revit allows model changes only inside an open transaction; without Start

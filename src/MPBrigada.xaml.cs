@@ -60,8 +60,8 @@ namespace LORVARA
             // The total is brigade members per floor times number of floors. For example, 2 per
             // floor on 5 floors gives 10. All three boxes must parse, or the total keeps its last
             // value.
-            if (double.TryParse(TB_PopulacaoPavimento.Text, out double valor1) && double.TryParse(TB_BrigadistaPavimento.Text, out double valor2) && double.TryParse(TB_NumPav.Text, out double valor3))
-                TB_Brigadistas.Text = (valor2 * valor3).ToString();
+            if (double.TryParse(TB_PopulacaoPavimento.Text, out double populacaoPavimento) && double.TryParse(TB_BrigadistaPavimento.Text, out double brigadistasPavimento) && double.TryParse(TB_NumPav.Text, out double numeroPavimentos))
+                TB_Brigadistas.Text = (brigadistasPavimento * numeroPavimentos).ToString();
         }
 
         private void B_Voltar_Click(object sender, RoutedEventArgs e)

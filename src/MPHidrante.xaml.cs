@@ -310,11 +310,11 @@ namespace LORVARA
             };
             TB_Norma.ItemsSource = norma;
             // Lista de opções a ser exibida no ComboBox
-            var TB_CalHid = new List<string>
+            var calHid = new List<string>
             {
              "na mangueira e no esguicho", "na válvula do hidrante",
             };
-            TB_SisTipo.ItemsSource = TB_CalHid;
+            TB_SisTipo.ItemsSource = calHid;
             // Lista de opções a ser exibida no ComboBox
             var diametroHid = new List<string>
             {
@@ -649,20 +649,20 @@ namespace LORVARA
                 {
                     using (Transaction t_diametro = new Transaction(_Metodos.RevitDB_Document, "LookupParameter"))
                     {
-                        double TB_D1Hid = 0;
+                        double diametro = 0;
                         switch (Matriz)
                         {
                             // Form diameters are in mm; dividing by 1000 gives metres before
                             // converting to internal units.
-                            case 1: TB_D1Hid = D1Hid / 1000; break;
-                            case 2: TB_D1Hid = D2Hid / 1000; break;
-                            case 3: TB_D1Hid = D3Hid / 1000; break;
-                            case 4: TB_D1Hid = D4Hid / 1000; break;
-                            case 5: TB_D1Hid = DBiPa / 1000; break;
-                            case 6: TB_D1Hid = DBiRi / 1000; break;
-                            case 7: TB_D1Hid = DDT / 1000; break;
+                            case 1: diametro = D1Hid / 1000; break;
+                            case 2: diametro = D2Hid / 1000; break;
+                            case 3: diametro = D3Hid / 1000; break;
+                            case 4: diametro = D4Hid / 1000; break;
+                            case 5: diametro = DBiPa / 1000; break;
+                            case 6: diametro = DBiRi / 1000; break;
+                            case 7: diametro = DDT / 1000; break;
                         }
-                        CTIU = UnitUtils.ConvertToInternalUnits(TB_D1Hid, UnitTypeId.Meters);
+                        CTIU = UnitUtils.ConvertToInternalUnits(diametro, UnitTypeId.Meters);
                         try
                         {
                             // Each pipe is changed in its own transaction. A failure shows a
@@ -720,20 +720,20 @@ namespace LORVARA
                 {
                     using (Transaction t_diametro = new Transaction(_Metodos.RevitDB_Document, "LookupParameter"))
                     {
-                        double TB_D1Hid = 0;
+                        double raio = 0;
                         switch (Matriz)
                         {
                             // Fittings take a radius, half the diameter. For example, 63 mm
                             // becomes 0.0315 m.
-                            case 1: TB_D1Hid = D1Hid / 1000 / 2; break;
-                            case 2: TB_D1Hid = D2Hid / 1000 / 2; break;
-                            case 3: TB_D1Hid = D3Hid / 1000 / 2; break;
-                            case 4: TB_D1Hid = D4Hid / 1000 / 2; break;
-                            case 5: TB_D1Hid = DBiPa / 1000 / 2; break;
-                            case 6: TB_D1Hid = DBiRi / 1000 / 2; break;
-                            case 7: TB_D1Hid = DDT / 1000 / 2; break;
+                            case 1: raio = D1Hid / 1000 / 2; break;
+                            case 2: raio = D2Hid / 1000 / 2; break;
+                            case 3: raio = D3Hid / 1000 / 2; break;
+                            case 4: raio = D4Hid / 1000 / 2; break;
+                            case 5: raio = DBiPa / 1000 / 2; break;
+                            case 6: raio = DBiRi / 1000 / 2; break;
+                            case 7: raio = DDT / 1000 / 2; break;
                         }
-                        CTIU = UnitUtils.ConvertToInternalUnits(TB_D1Hid, UnitTypeId.Meters);
+                        CTIU = UnitUtils.ConvertToInternalUnits(raio, UnitTypeId.Meters);
                         try
                         {
                             t_diametro.Start();
@@ -1089,9 +1089,8 @@ namespace LORVARA
                 SumElevacao_BI += 0.16;
                 // Positive when PA is above BI.
                 double ELEVACAO_BIPA = SumElevacao_BI >= SumElevacao_PA ? (SumElevacao_BI - SumElevacao_PA) * (-1) : (SumElevacao_BI <= SumElevacao_PA ? SumElevacao_PA - SumElevacao_BI : 0);
-                // Despite its name, this is the difference between BI and RI: positive when BI is
-                // above RI.
-                double ELEVACAO_PABI = SumElevacao_RI >= SumElevacao_BI ? (SumElevacao_RI - SumElevacao_BI) * (-1) : (SumElevacao_RI <= SumElevacao_BI ? SumElevacao_BI - SumElevacao_RI : 0);
+                // Positive when BI is above RI.
+                double ELEVACAO_BIRI = SumElevacao_RI >= SumElevacao_BI ? (SumElevacao_RI - SumElevacao_BI) * (-1) : (SumElevacao_RI <= SumElevacao_BI ? SumElevacao_BI - SumElevacao_RI : 0);
                 progressBar.Value = 60;
                 double.TryParse(TB_P1Hid.Text, out double P1Hid);
                 double.TryParse(TB_DEsg.Text, out double DEsg);
@@ -1251,7 +1250,7 @@ namespace LORVARA
                 double Je_BiRi = 10.643 * Math.Pow((QBiPa / 60000), 1.85) * Math.Pow(ctubo, -1.85) * Math.Pow((DBiRi / 1000), -4.87);
                 double Jt_BiRi = SPCIRiBi * Je_BiRi;
                 // The BiRi pressure builds on the BiPa pressure, so BiPa must be computed first.
-                double MoBiRi = ELEVACAO_PABI + PBiPa + Jt_BiRi;//Retorna a pressão
+                double MoBiRi = ELEVACAO_BIRI + PBiPa + Jt_BiRi;//Retorna a pressão
                 // Velocity is Q/(π·r²) with π taken as 3.1416. For example, 86.4 L/min in a 63 mm
                 // pipe gives r = 0.0315 m and about 0.46 m/s.
                 double V_1Hid = Q1Hid / 60000 / (Math.Pow(((D1Hid / 1000 / 2)), 2) * 3.1416) * 1;
@@ -1268,7 +1267,7 @@ namespace LORVARA
                 double Je_AltBiRi = 10.643 * Math.Pow((1.5 * (Q_BiPa) / 60000), 1.85) * Math.Pow(ctubo, -1.85) * Math.Pow((DBiRi / 1000), -4.87) * SPC_BiRi;
                 // NPSH is a fixed constant less the 1.5× loss, the BI-to-RI difference and a fixed
                 // 0.5 margin.
-                double NPSH = 10.09 - Je_AltBiRi - ELEVACAO_PABI - 0.5;
+                double NPSH = 10.09 - Je_AltBiRi - ELEVACAO_BIRI - 0.5;
                 //Sugerir uma motobomba
                 double psugerida = Math.Max(P_BiPa, MoBiRi);
                 // Power comes from 1000·H·Q/45 with H in m and Q in m³/s. For example, H = 40 and
@@ -1324,7 +1323,7 @@ namespace LORVARA
                         P_El3Hid.Set(ELEVACAO_PA3 == 0 ? "-" : ELEVACAO_PA3.ToString(TB_FormatoUnidades.Text));
                         P_El4Hid.Set(ELEVACAO_PA4 == 0 ? "-" : ELEVACAO_PA4.ToString(TB_FormatoUnidades.Text));
                         P_ElBiPa.Set(ELEVACAO_BIPA == 0 ? "-" : ELEVACAO_BIPA.ToString(TB_FormatoUnidades.Text));
-                        P_ElBiRi.Set(ELEVACAO_PABI == 0 ? "-" : ELEVACAO_PABI.ToString(TB_FormatoUnidades.Text));
+                        P_ElBiRi.Set(ELEVACAO_BIRI == 0 ? "-" : ELEVACAO_BIRI.ToString(TB_FormatoUnidades.Text));
                         P_Q1Hid.Set(Q1Hid == 0 ? "-" : Q1Hid.ToString(TB_FormatoUnidades.Text));
                         P_Q2Hid.Set(Q2Hid == 0 ? "-" : Q2Hid.ToString(TB_FormatoUnidades.Text));
                         P_Q3Hid.Set(Q3Hid == 0 ? "-" : Q3Hid.ToString(TB_FormatoUnidades.Text));

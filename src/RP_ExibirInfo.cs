@@ -29,8 +29,7 @@ namespace LORVARA
 
                 // Obter o nome e tipo do elemento
                 string elementName = selectedElement.Name;
-                // Despite its name, this holds the element's own id, not its type id.
-                ElementId elementType = selectedElement.Id;
+                ElementId elementId = selectedElement.Id;
 
                 // Obter informações sobre a família e parâmetros
                 string Familia = "";
@@ -63,7 +62,7 @@ namespace LORVARA
                 }
 
                 // Obter todos os parâmetros do elemento atual
-                string Nome = $"Detalhes do Elemento:\nCategoria: {categoriaEnum.ToString()}\nNome: {elementName}\nID: {elementType?.ToString()}\nFamília: {Familia}";
+                string Nome = $"Detalhes do Elemento:\nCategoria: {categoriaEnum.ToString()}\nNome: {elementName}\nID: {elementId?.ToString()}\nFamília: {Familia}";
                 string Parametros = "";
 
                 // Instance parameters come from the element itself, apart from the type-level list

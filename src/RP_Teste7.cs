@@ -6,9 +6,6 @@ using System.Windows;
 
 namespace LORVARA
 {
-    /// <summary>
-    /// The class is named RP_Teste7, which differs from the name of its file.
-    /// </summary>
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
     public class RP_Teste7 : BaseCommand
     {

@@ -221,11 +221,11 @@ namespace LORVARA
                 TB_CadastroSenha.Clear();
                 _Metodos.CadastroUsuario = false;
 
-                Storyboard increaseSizeAnimation = (Storyboard)FindResource("DiminuirWindow");
+                Storyboard diminuirWindowStoryboard = (Storyboard)FindResource("DiminuirWindow");
 
                 // Inicia a animação no Border específico
-                increaseSizeAnimation.Begin(_Metodos.usuarioPainel);
-                increaseSizeAnimation.Begin((Border)_Metodos.usuarioPainel.FindName("myBorder"));
+                diminuirWindowStoryboard.Begin(_Metodos.usuarioPainel);
+                diminuirWindowStoryboard.Begin((Border)_Metodos.usuarioPainel.FindName("myBorder"));
                 ((Button)_Metodos.usuarioPainel.FindName("B_Voltar")).Visibility = Visibility.Hidden;
 
                 NavigationService.Navigate(_Metodos.AbrirPagina(new UsuarioLogin()));

@@ -25,16 +25,16 @@ namespace LORVARA
         private static string AccessToken;
         private bool
             controleNavigation = true,
-            primeiroPagemnto;
+            primeiroPagamento;
         private long payment_id_antigo;
 
-        public UsuarioPagamento(string url, List<UsuarioLoja.CompraItem> compraItem, string Token, bool PrimeiroPagemnto, long Payment_id_antigo)
+        public UsuarioPagamento(string url, List<UsuarioLoja.CompraItem> compraItem, string Token, bool PrimeiroPagamento, long Payment_id_antigo)
         {
             InitializeComponent();
             paymentUrl = url;
             ListaCompra = compraItem;
             AccessToken = Token;
-            primeiroPagemnto = PrimeiroPagemnto;
+            primeiroPagamento = PrimeiroPagamento;
             payment_id_antigo = Payment_id_antigo;
 
             // Configurar WebView2
@@ -61,7 +61,7 @@ namespace LORVARA
                     controleNavigation = false;
                     webView.CoreWebView2.NavigationCompleted -= CoreWebView2_NavigationCompleted;
 
-                    if (primeiroPagemnto)
+                    if (primeiroPagamento)
                     {
                         var uri = new Uri(url);
                         payment_id_novo = long.Parse(HttpUtility.ParseQueryString(uri.Query).Get("payment_id"));
@@ -111,7 +111,7 @@ namespace LORVARA
                             MessageBox.Show("Erro para inserir a compra!");
                         }
                     }
-                    else if (primeiroPagemnto == false)
+                    else if (primeiroPagamento == false)
                     {
                         var uri = new Uri(url);
                         payment_id_novo = long.Parse(HttpUtility.ParseQueryString(uri.Query).Get("payment_id"));

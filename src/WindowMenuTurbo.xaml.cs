@@ -86,14 +86,14 @@ namespace LORVARA
                     }
                 }
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
                 MessageBox.Show($"Erro em: {menu}\n " +
                 $"diretorioDoAssembly: {diretorioDoAssembly}\n" +
                 $"caminhoResources: {caminhoResources}\n" +
                 $"familyName: {familyName}\n" +
                 $"BuiltInCategory: {builtInCategory}\n" +
-                $"{dt.Message}");
+                $"{ex.Message}");
             }
         }
         private void AddSubItem(MenuItem parentItem, string header, string iconPath, string symbolName, BuiltInCategory builtInCategory)
@@ -151,9 +151,9 @@ namespace LORVARA
             catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
             }
-            catch (Exception dt)
+            catch (Exception ex)
             {
-                MessageBox.Show(dt.Message);
+                MessageBox.Show(ex.Message);
             }
         }
         private void Window_Loaded(object sender, RoutedEventArgs e) { }

@@ -423,7 +423,7 @@ namespace LORVARA
             }
         }
 
-        public static Result PlaceFamilySymbol33(string symbolName, Autodesk.Revit.DB.BuiltInCategory builtInCategory)
+        public static Result PlaceFamilySymbol(string symbolName, Autodesk.Revit.DB.BuiltInCategory builtInCategory)
         {
             try
             {

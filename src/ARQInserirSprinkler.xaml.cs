@@ -214,7 +214,7 @@ namespace LORVARA
             double areaAmbiente = largura * altura;
 
             // Calcular o espaçamento entre os sprinklers usando a área máxima de cobertura dos sprinklers
-            int sprinklersPorLinhaEColuna = (int)Math.Ceiling((double)areaAmbiente / (double)areaMaxCobSPK);
+            int sprinklersPorLinhaEColuna = (int)Math.Ceiling(areaAmbiente / areaMaxCobSPK);
 
             // The bounding box area can differ from the room's "Área" value. Capping here keeps
             // the grid from holding more points than the count computed from the room area.

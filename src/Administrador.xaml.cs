@@ -310,8 +310,6 @@ namespace LORVARA
 
             // → Obter a formula compatível para o Item; e
             // → Obter as medidas do Item
-            string ValidarColunas = string.Join("\n", FormulasRGI);
-
             await CarregarListaRGI(IdRG);
 
             foreach (string FormulaCompativel in FormulasRGI)

@@ -76,7 +76,6 @@ namespace LORVARA {
             // Uma edição cancelada (Esc) não grava o texto digitado.
             if (e.EditAction == DataGridEditAction.Cancel) return;
 
-            int colunaIndex = e.Column.DisplayIndex;
             string nomeColuna = e.Column.Header.ToString();
             string valorEditado = "";
 

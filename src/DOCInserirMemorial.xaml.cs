@@ -67,7 +67,7 @@ namespace LORVARA
                         tr.Start();
                         // A type with no instance in the model yet is inactive and cannot be placed.
                         if (!tipoMemorial.IsActive) tipoMemorial.Activate();
-                        FamilyInstance windowInstance = doc.Create.NewFamilyInstance(point, tipoMemorial, doc.ActiveView);
+                        doc.Create.NewFamilyInstance(point, tipoMemorial, doc.ActiveView);
                         tr.Commit();
                     }
                 }

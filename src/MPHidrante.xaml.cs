@@ -486,8 +486,7 @@ namespace LORVARA
             ParameterValueProvider Param_VP = new ParameterValueProvider(BIP_Param);
             FilterStringRuleEvaluator Evaluator = new FilterStringContains();
             FilterRule TypeMech_FltRule = new FilterStringRule(Param_VP, Evaluator, Trecho);
-            ElementParameterFilter TypeMech_Prmfilter = new ElementParameterFilter(TypeMech_FltRule);
-            return TypeMech_Prmfilter;
+            return new ElementParameterFilter(TypeMech_FltRule);
         }
         /// <summary>
         /// Collects elements of one category whose chosen parameter contains Trecho. For Matriz 1–6
@@ -524,8 +523,7 @@ namespace LORVARA
                 // loss parameter to be read.
                 if (PrmPerdaDeCarga != null && PrmPerdaDeCarga.HasValue)
                 {
-                    var BIP_ValueHid_T = BuiltInParameter.ALL_MODEL_MARK; ElementId Id_ValueHid_T = element.Id;
-                    Parameter ValueHid_T = element.get_Parameter(BIP_ValueHid_T);
+                    Parameter ValueHid_T = element.get_Parameter(BuiltInParameter.ALL_MODEL_MARK);
                     switch (Matriz)
                     {
                         case 1: P_Tag1Hid = ValueHid_T; PdC_1Hid_OPA += UnitUtils.ConvertFromInternalUnits(PrmPerdaDeCarga.AsDouble(), UnitTypeId.Meters); break;
@@ -538,9 +536,8 @@ namespace LORVARA
                 }
                 else
                 {
-                    ElementId ID_ACET = element.Id;
                     // Armazena o ID da instância em uma lista
-                    idsInstancias.Add(ID_ACET.ToString());
+                    idsInstancias.Add(element.Id.ToString());
                     continue;
                 }
                 // The level list is gathered again for every element.
@@ -558,29 +555,26 @@ namespace LORVARA
                         // the element's level parameter.
                         if (levelName == PrmNiveis.AsValueString())
                         {
-                            // The variable is reused here to hold the level's elevation parameter,
-                            // not a loss.
-                            PrmPerdaDeCarga = ElevacaoNivel = level.LookupParameter(TB_LP_Elevacao.Text);
-                            if (PrmPerdaDeCarga != null)
+                            ElevacaoNivel = level.LookupParameter(TB_LP_Elevacao.Text);
+                            if (ElevacaoNivel != null)
                             {
                                 switch (Matriz)
                                 {
-                                    case 1: Elevacao_1Hid = PrmPerdaDeCarga; break;
-                                    case 2: Elevacao_2Hid = PrmPerdaDeCarga; break;
-                                    case 3: Elevacao_3Hid = PrmPerdaDeCarga; break;
-                                    case 4: Elevacao_4Hid = PrmPerdaDeCarga; break;
-                                    case 8: Elevacao_PA = PrmPerdaDeCarga; break;
-                                    case 9: Elevacao_BI = PrmPerdaDeCarga; break;
-                                    case 10: Elevacao_RI = PrmPerdaDeCarga; break;
+                                    case 1: Elevacao_1Hid = ElevacaoNivel; break;
+                                    case 2: Elevacao_2Hid = ElevacaoNivel; break;
+                                    case 3: Elevacao_3Hid = ElevacaoNivel; break;
+                                    case 4: Elevacao_4Hid = ElevacaoNivel; break;
+                                    case 8: Elevacao_PA = ElevacaoNivel; break;
+                                    case 9: Elevacao_BI = ElevacaoNivel; break;
+                                    case 10: Elevacao_RI = ElevacaoNivel; break;
                                 }
                             }
                             else
                             {
                                 // If the level lacks the elevation parameter, its id is logged and
                                 // this element's elevation is not computed.
-                                ElementId ID_Trecho = level.Id;
                                 // Armazena o ID da instância em uma lista
-                                idsInstancias.Add(ID_Trecho.ToString());
+                                idsInstancias.Add(level.Id.ToString());
                                 break;
                             }
                             break;
@@ -621,15 +615,14 @@ namespace LORVARA
            .WherePasses(ElementParameterFilter(BIP, Trecho))
            .ToElements();
             // The length total is reset first so that repeated calls do not double-count.
-            double SPC = 0;
             switch (Matriz)
             {
-                case 1: SPC_1Hid = SPC; break;
-                case 2: SPC_2Hid = SPC; break;
-                case 3: SPC_3Hid = SPC; break;
-                case 4: SPC_4Hid = SPC; break;
-                case 5: SPC_BiPa = SPC; break;
-                case 6: SPC_BiRi = SPC; break;
+                case 1: SPC_1Hid = 0; break;
+                case 2: SPC_2Hid = 0; break;
+                case 3: SPC_3Hid = 0; break;
+                case 4: SPC_4Hid = 0; break;
+                case 5: SPC_BiPa = 0; break;
+                case 6: SPC_BiRi = 0; break;
             }
             foreach (Pipe element in elements)
             {
@@ -692,15 +685,14 @@ namespace LORVARA
            .WherePasses(Cat)
            .WherePasses(ElementParameterFilter(BIP, Trecho))
            .ToElements();
-            double SPC = 0;
             switch (Matriz)
             {
-                case 1: PdC_1Hid_OPF = SPC; break;
-                case 2: PdC_2Hid_OPF = SPC; break;
-                case 3: PdC_3Hid_OPF = SPC; break;
-                case 4: PdC_4Hid_OPF = SPC; break;
-                case 5: PdC_BiPa_OPF = SPC; break;
-                case 6: PdC_BiRi_OPF = SPC; break;
+                case 1: PdC_1Hid_OPF = 0; break;
+                case 2: PdC_2Hid_OPF = 0; break;
+                case 3: PdC_3Hid_OPF = 0; break;
+                case 4: PdC_4Hid_OPF = 0; break;
+                case 5: PdC_BiPa_OPF = 0; break;
+                case 6: PdC_BiRi_OPF = 0; break;
             }
             foreach (FamilyInstance element in elements)
             {
@@ -1016,8 +1008,7 @@ namespace LORVARA
                     int indexTag = 0;
                     foreach (var tag in listFamilyInstance)
                     {
-                        var BIP_ValueHid_T = BuiltInParameter.ALL_MODEL_MARK; ElementId Id_ValueHid_T = tag.Id;
-                        Parameter ValueHid_T = tag.get_Parameter(BIP_ValueHid_T);
+                        Parameter ValueHid_T = tag.get_Parameter(BuiltInParameter.ALL_MODEL_MARK);
                         indexTag++;
                         // Each hydrant gets its own transaction. A failed tag shows a message and
                         // the loop continues with the next one.
@@ -1244,13 +1235,11 @@ namespace LORVARA
                 // Pressure needed at BiPa is its elevation difference plus the highest hydrant
                 // demand plus the BiPa run loss.
                 double P_BiPa = ELEVACAO_BIPA + MoBiPa + Jt_BiPa;//Retorna a pressão
-                double PBiPa = P_BiPa;
-                double QBiPa = Q_BiPa;
                 // The BiRi run carries the same total flow as BiPa.
-                double Je_BiRi = 10.643 * Math.Pow((QBiPa / 60000), 1.85) * Math.Pow(ctubo, -1.85) * Math.Pow((DBiRi / 1000), -4.87);
+                double Je_BiRi = 10.643 * Math.Pow((Q_BiPa / 60000), 1.85) * Math.Pow(ctubo, -1.85) * Math.Pow((DBiRi / 1000), -4.87);
                 double Jt_BiRi = SPCIRiBi * Je_BiRi;
                 // The BiRi pressure builds on the BiPa pressure, so BiPa must be computed first.
-                double MoBiRi = ELEVACAO_BIRI + PBiPa + Jt_BiRi;//Retorna a pressão
+                double MoBiRi = ELEVACAO_BIRI + P_BiPa + Jt_BiRi;//Retorna a pressão
                 // Velocity is Q/(π·r²) with π taken as 3.1416. For example, 86.4 L/min in a 63 mm
                 // pipe gives r = 0.0315 m and about 0.46 m/s.
                 double V_1Hid = Q1Hid / 60000 / (Math.Pow(((D1Hid / 1000 / 2)), 2) * 3.1416) * 1;
@@ -1260,8 +1249,8 @@ namespace LORVARA
                 if (QtdHidCalc < 3) V_3Hid = 0;
                 double V_4Hid = Q4Hid / 60000 / (Math.Pow(((D4Hid / 1000 / 2)), 2) * 3.1416) * 1;
                 if (QtdHidCalc < 4) V_4Hid = 0;
-                double V_BiPa = QBiPa / 60000 / (Math.Pow(((DBiPa / 1000 / 2)), 2) * 3.1416) * 1;
-                double V_BiRi = QBiPa / 60000 / (Math.Pow(((DBiRi / 1000 / 2)), 2) * 3.1416) * 1;
+                double V_BiPa = Q_BiPa / 60000 / (Math.Pow(((DBiPa / 1000 / 2)), 2) * 3.1416) * 1;
+                double V_BiRi = Q_BiPa / 60000 / (Math.Pow(((DBiRi / 1000 / 2)), 2) * 3.1416) * 1;
                 // This check uses 1.5 times the total flow over the raw BiRi pipe length only,
                 // with no fitting length. The result is written to the JtTotal parameter.
                 double Je_AltBiRi = 10.643 * Math.Pow((1.5 * (Q_BiPa) / 60000), 1.85) * Math.Pow(ctubo, -1.85) * Math.Pow((DBiRi / 1000), -4.87) * SPC_BiRi;
@@ -1272,8 +1261,7 @@ namespace LORVARA
                 double psugerida = Math.Max(P_BiPa, MoBiRi);
                 // Power comes from 1000·H·Q/45 with H in m and Q in m³/s. For example, H = 40 and
                 // 345.6 L/min (0.00576 m³/s) give 1000·40·0.00576/45 ≈ 5.12.
-                double Hmansugerida = 1000 * psugerida * (QBiPa / 60000) / 45;
-                double motAYA_Q = QBiPa;
+                double Hmansugerida = 1000 * psugerida * (Q_BiPa / 60000) / 45;
                 progressBar.Value = 100;
                 using (Transaction t_param = new Transaction(_Metodos.RevitDB_Document, "parameter"))
                 {
@@ -1306,7 +1294,7 @@ namespace LORVARA
                         P_JtTotal.Set(Je_AltBiRi == 0 ? "-" : Je_AltBiRi.ToString(TB_FormatoUnidades.Text));
                         P_NPSH.Set(NPSH == 0 ? "-" : NPSH.ToString(TB_FormatoUnidades.Text));
                         P_Hman.Set(psugerida == 0 ? "-" : psugerida.ToString(TB_FormatoUnidades.Text));
-                        P_QTotal.Set(motAYA_Q == 0 ? "-" : motAYA_Q.ToString(TB_FormatoUnidades.Text));
+                        P_QTotal.Set(Q_BiPa == 0 ? "-" : Q_BiPa.ToString(TB_FormatoUnidades.Text));
                         P_Pot.Set(Hmansugerida == 0 ? "-" : Hmansugerida.ToString(TB_FormatoUnidades.Text));
                         // P_Tag1Hid holds the Mark of the last matched equipment for hydrant 1. If
                         // nothing matched, it still holds the report's "T 1HID" lookup. A null
@@ -1329,13 +1317,13 @@ namespace LORVARA
                         P_Q3Hid.Set(Q3Hid == 0 ? "-" : Q3Hid.ToString(TB_FormatoUnidades.Text));
                         P_Q4Hid.Set(Q4Hid == 0 ? "-" : Q4Hid.ToString(TB_FormatoUnidades.Text));
                         P_QBiPa.Set(Q_BiPa == 0 ? "-" : Q_BiPa.ToString(TB_FormatoUnidades.Text));
-                        P_QBiRi.Set(QBiPa == 0 ? "-" : QBiPa.ToString(TB_FormatoUnidades.Text));
+                        P_QBiRi.Set(Q_BiPa == 0 ? "-" : Q_BiPa.ToString(TB_FormatoUnidades.Text));
                         P_P1Hid.Set(P1Hid == 0 ? "-" : P1Hid.ToString(TB_FormatoUnidades.Text));
                         P_P2Hid.Set(P2Hid == 0 ? "-" : P2Hid.ToString(TB_FormatoUnidades.Text));
                         P_P3Hid.Set(P3Hid == 0 ? "-" : P3Hid.ToString(TB_FormatoUnidades.Text));
                         P_P4Hid.Set(P4Hid == 0 ? "-" : P4Hid.ToString(TB_FormatoUnidades.Text));
                         P_PBiPa.Set(P_BiPa == 0 ? "-" : P_BiPa.ToString(TB_FormatoUnidades.Text));
-                        P_PBiRi.Set(PBiPa == 0 ? "-" : PBiPa.ToString(TB_FormatoUnidades.Text));
+                        P_PBiRi.Set(P_BiPa == 0 ? "-" : P_BiPa.ToString(TB_FormatoUnidades.Text));
                         P_Je1Hid.Set(Hf1SISTIPO == 0 ? "-" : Hf1SISTIPO.ToString(TB_FormatoUnidades.Text));
                         P_Je2Hid.Set(Hf2SISTIPO == 0 ? "-" : Hf2SISTIPO.ToString(TB_FormatoUnidades.Text));
                         P_Je3Hid.Set(Hf3SISTIPO == 0 ? "-" : Hf3SISTIPO.ToString(TB_FormatoUnidades.Text));

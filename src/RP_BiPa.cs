@@ -37,11 +37,10 @@ namespace LORVARA
                 // PickObjects throws when the user cancels the pick, so nothing after it runs and
                 // no transaction is opened.
                 IList<Reference> references = RevitUI_UIDocument.Selection.PickObjects(ObjectType.Element, "Select elements");
-                List<ElementId> selectedIds = references.Cast<Reference>().Select(r => r.ElementId).ToList();
+                List<ElementId> selectedIds = references.Select(r => r.ElementId).ToList();
 
                 using (Transaction t = new Transaction(RevitDB_Document))
                 {
-                    StringBuilder stringBuilder = new StringBuilder();
                     // The transaction must be started before any Set call, since Revit rejects
                     // parameter changes outside an open transaction.
                     t.Start("transaction");
@@ -50,17 +49,14 @@ namespace LORVARA
                         foreach (ElementId id in selectedIds)
                         {
                             Element elem = RevitDB_Document.GetElement(id);
-                            stringBuilder.Append("\n" + elem.Name);
 
                             // The parameter is looked up by raw built-in id, so an element without
                             // it yields null here and is skipped.
                             Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
                             if (param == null) continue;
-                            Parameter val;
                             if (param.AsString() == Global.TrechoDT)
                             {
-                                val = param;
-                                _ = val.Set(param.AsString() + Trecho);
+                                _ = param.Set(param.AsString() + Trecho);
                             }
                             else
                             {

@@ -35,11 +35,10 @@ namespace LORVARA
             {
                 // A cancelled pick throws here, before the transaction below is created.
                 IList<Reference> references = RevitUI_UIDocument.Selection.PickObjects(ObjectType.Element, "Select elements");
-                List<ElementId> selectedIds = references.Cast<Reference>().Select(r => r.ElementId).ToList();
+                List<ElementId> selectedIds = references.Select(r => r.ElementId).ToList();
 
                 using (Transaction t = new Transaction(RevitDB_Document))
                 {
-                    StringBuilder stringBuilder = new StringBuilder();
                     // Parameter writes below need this open transaction to be accepted by Revit.
                     t.Start("transaction");
                     if (references != null && references.Count > 0)
@@ -47,17 +46,14 @@ namespace LORVARA
                         foreach (ElementId id in selectedIds)
                         {
                             Element elem = RevitDB_Document.GetElement(id);
-                            stringBuilder.Append("\n" + elem.Name);
 
                             // Raw built-in id lookup; elements lacking this parameter return null
                             // and are skipped.
                             Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
                             if (param == null) continue;
-                            Parameter val;
                             if (param.AsString() == Global.TrechoDT)
                             {
-                                val = param;
-                                _ = val.Set(param.AsString() + Trecho);
+                                _ = param.Set(param.AsString() + Trecho);
                             }
                             else
                             {

@@ -25,7 +25,7 @@ namespace LORVARA
                 Element selectedElement = RevitDB_Document.GetElement(selectedElementRef);
 
                 // Obter a categoria do elemento
-                BuiltInCategory categoriaEnum = (BuiltInCategory)((long)(selectedElement.Category?.Id.IntegerValue ?? (int)BuiltInCategory.INVALID));
+                BuiltInCategory categoriaEnum = (BuiltInCategory)(selectedElement.Category?.Id.IntegerValue ?? (int)BuiltInCategory.INVALID);
 
                 // Obter o nome e tipo do elemento
                 string elementName = selectedElement.Name;

@@ -19,7 +19,6 @@ namespace LORVARA
         {
             try
             {
-                var uiApp = RevitUI_UIDocument.Application;
                 // The collector also returns type elements of this category, not only placed
                 // instances.
                 FilteredElementCollector collector = new FilteredElementCollector(RevitDB_Document);

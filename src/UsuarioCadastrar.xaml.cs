@@ -170,7 +170,7 @@ namespace LORVARA
                         ("@sobrenome", TB_CadastroSobrenome.Text),
                         ("@telefone", TB_CadastroTelefone.Text),
                         ("@email", TB_CadastroEmail.Text),
-                        ("@senha", TB_CadastroSenha.Password.ToString()),
+                        ("@senha", TB_CadastroSenha.Password),
                         ("@data_cadastro", data_cadastro),
                         ("@data_final_cadastro", data_final_cadastro),
                         ("@estado", TB_Estado.Text)
@@ -199,7 +199,7 @@ namespace LORVARA
                         ("@sobrenome", TB_CadastroSobrenome.Text),
                         ("@telefone", TB_CadastroTelefone.Text),
                         ("@email", TB_CadastroEmail.Text),
-                        ("@senha", TB_CadastroSenha.Password.ToString()),
+                        ("@senha", TB_CadastroSenha.Password),
                         ("@estado", TB_Estado.Text)
                     };
                     try

@@ -287,7 +287,7 @@ namespace LORVARA
                     {
                         BaixarArquivo(rowView["link_download"].ToString(), saveFileDialog.FileName);
 
-                        MessageBox.Show(saveFileDialog.FileName.ToString(), "Arquivo baixado em:");
+                        MessageBox.Show(saveFileDialog.FileName, "Arquivo baixado em:");
                     }
                 }
                 else

@@ -118,15 +118,13 @@ namespace LORVARA
         public static bool VoltarPagMedida { get; set; } = false;
         public static bool B_VoltarAtivo()
         {
-            bool boolAtivo = true;
-            VoltarPagMedida = boolAtivo;
-            return boolAtivo;
+            VoltarPagMedida = true;
+            return true;
         }
         public static bool B_VoltarInativo()
         {
-            bool boolAtivo = false;
-            VoltarPagMedida = boolAtivo;
-            return boolAtivo;
+            VoltarPagMedida = false;
+            return false;
         }
 
         public static int ProjetoId { get; set; }

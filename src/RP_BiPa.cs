@@ -27,7 +27,7 @@ namespace LORVARA
             return Autodesk.Revit.UI.Result.Succeeded;
         }
         /// <summary>
-        /// Writes Trecho into built-in parameter -1010106 of each picked element, appending it when
+        /// Writes Trecho into the Comments parameter of each picked element, appending it when
         /// the current value equals Global.TrechoDT and replacing it otherwise.
         /// </summary>
         internal static void PassagemTrecho(string Trecho)
@@ -50,9 +50,8 @@ namespace LORVARA
                         {
                             Element elem = RevitDB_Document.GetElement(id);
 
-                            // The parameter is looked up by raw built-in id, so an element without
-                            // it yields null here and is skipped.
-                            Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
+                            // An element without Comments yields null here and is skipped.
+                            Parameter param = elem.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
                             if (param == null) continue;
                             if (param.AsString() == Global.TrechoDT)
                             {

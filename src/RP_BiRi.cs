@@ -26,7 +26,7 @@ namespace LORVARA
             return Autodesk.Revit.UI.Result.Succeeded;
         }
         /// <summary>
-        /// Appends Trecho to parameter -1010106 when it holds Global.TrechoDT, and overwrites it
+        /// Appends Trecho to the Comments parameter when it holds Global.TrechoDT, and overwrites it
         /// otherwise.
         /// </summary>
         internal static void PassagemTrecho(string Trecho)
@@ -47,9 +47,8 @@ namespace LORVARA
                         {
                             Element elem = RevitDB_Document.GetElement(id);
 
-                            // Raw built-in id lookup; elements lacking this parameter return null
-                            // and are skipped.
-                            Parameter param = elem.get_Parameter((BuiltInParameter)(-1010106));
+                            // Elements lacking Comments return null and are skipped.
+                            Parameter param = elem.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
                             if (param == null) continue;
                             if (param.AsString() == Global.TrechoDT)
                             {

@@ -8,7 +8,7 @@ namespace LORVARA.Tests
 {
     public class ComandosTests
     {
-        private const BuiltInParameter Comentarios = (BuiltInParameter)(-1010106);
+        private const BuiltInParameter Comentarios = BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS;
 
         /// <summary>
         /// Um documento com um elemento por valor de Comentários, todos selecionados pelo usuário.

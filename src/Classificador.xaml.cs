@@ -982,7 +982,7 @@ namespace LORVARA
                     if (elementos2[i].Contains("X") || elementos2[i].Contains("x"))
                     {
                         // PEGAR VALOR TEXTO MEDIDA
-                        string Query4 = "SELECT descricao FROM medidas WHERE id = @Id";
+                        string queryMedida = "SELECT descricao FROM medidas WHERE id = @Id";
 
                         // CONSTRUÇÃO DOS PARÂMETROS
                         var parameters5 = new (string, object)[]
@@ -992,7 +992,7 @@ namespace LORVARA
 
                         try
                         {
-                            var result = await _Metodos.ExecuteQueryAsync(Query4, parameters5);
+                            var result = await _Metodos.ExecuteQueryAsync(queryMedida, parameters5);
 
                             if (result.Count > 0)
                             {
@@ -1006,7 +1006,7 @@ namespace LORVARA
                         }
                         catch (Exception ex)
                         {
-                            _Metodos.LogError(ex, $"Erro ao executar a consulta:\n{Query4}");
+                            _Metodos.LogError(ex, $"Erro ao executar a consulta:\n{queryMedida}");
                         }
                     }
 

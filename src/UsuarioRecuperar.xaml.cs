@@ -62,7 +62,7 @@ namespace LORVARA
                     Dictionary<string, object> firstResult = result[0];
                     senha = firstResult["Senha"]?.ToString();
 
-                    _Email outlook = new _Email(
+                    _Email servicoEmail = new _Email(
                         smtpServer: Environment.GetEnvironmentVariable("LORVARA_SMTP_SERVER") ?? "smtp.gmail.com",
                         smtpUser: Environment.GetEnvironmentVariable("LORVARA_SMTP_USER") ?? "recuperacao@empresa.example",
                         smtpPassword: Environment.GetEnvironmentVariable("LORVARA_SMTP_PASSWORD") ?? "SMTP_PASSWORD_PLACEHOLDER");
@@ -73,7 +73,7 @@ namespace LORVARA
                     string recoveryAttachmentPath = Path.Combine(resourcesFolderPath, "P_SalvarON.png");
 
                     // Enviar e-mail
-                    outlook.SendEmail(
+                    servicoEmail.SendEmail(
                         toRecipients: new List<string> { email }, // Lista de destinatários
                         subject: "Recuperação de senha", // Assunto do e-mail
                         body: "Segue a senha solicitada: " + senha, // Corpo do e-mail
